@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ColourSet
+{
+    public ColourPalette palette;
+    public Color[] colours;
+}

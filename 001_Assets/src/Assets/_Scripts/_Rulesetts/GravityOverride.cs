@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class GravityOverride : MonoBehaviour {
+	public Vector3 baseGravity;
+	public float gravityMultiplier = 1;
+	// Use this for initialization
+	void Start () {
+		baseGravity = Physics.gravity;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		Physics.gravity = baseGravity * gravityMultiplier;
+	}
+}
