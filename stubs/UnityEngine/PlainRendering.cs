@@ -231,6 +231,7 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public int GetInteger(string name) { return Get<int>(name); }
+		public float GetFloat(string name) { return Get<float>(name); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 
