@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -12,20 +11,12 @@ public class JoinEachFrame : MonoBehaviour
 	}
 }
 
-public class InputParserTests : IDisposable
+public class InputParserTests
 {
 	public InputParserTests()
 	{
-		Engine.Reset();
-		InputParser.ClearPlayers();
-		InputParser.pause = false;
+		World.NewStart();
 		new GameObject("_GameManager").AddComponent<JoinEachFrame>();
-	}
-
-	public void Dispose()
-	{
-		InputParser.pause = false;
-		InputParser.ClearPlayers();
 	}
 
 	[Fact]

@@ -84,7 +84,7 @@ public class LevelManager : MonoBehaviour {
 			scrollDir = cameraWaypoint[0].position - mainCamera.position;
 			startWaypoint = cameraWaypoint[0].position;
 		}
-		if (NetworkManager.instance != null || GameManager.instance.gameMode == GameModes.Online)
+		if (NetworkManager.instance != null || GameManager.instance.gameMode == (int)GameModes.Online)
 		{
 			suddenDeathSpeed = onlineScrollSpeed;
 			forceSuddenDeath = true;

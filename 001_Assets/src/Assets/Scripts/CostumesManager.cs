@@ -1,21 +1,7 @@
 using UnityEngine;
 
-public class CostumesManager : MonoBehaviour
+public partial class CostumesManager : MonoBehaviour
 {  
-
-    public Costume[] costumes;
-
-    public Costume GetCostume(string code)
-    {
-        foreach (Costume costume in costumes)
-        {
-            if (costume.code == code)
-            {
-                return costume;
-            }
-        }
-        throw new System.ArgumentException("Invalid costume code received");
-    }
 
     public Costume GetArtCostume(string code)
     {
@@ -39,12 +25,6 @@ public class CostumesManager : MonoBehaviour
             }
         }
         throw new System.ArgumentException("Invalid character code received");
-    }
-
-    public Color GetColor(int playerNum)
-    {
-        Costume costume = GetCharacter(PlayerPrefs.GetString("p" + (playerNum + 1) + "character"));
-        return costume.palette[0];
     }
 
 }

@@ -202,7 +202,7 @@ public class Laser : MonoBehaviour {
 		if ((stunPlayer || killPlayer) && hit.collider.gameObject.tag == "Player") {
 			tempPlayer = hit.collider.gameObject.GetComponent<MovementController>();
 			if (tempPlayer != null) {
-				if (stunPlayer) tempPlayer.Hit(stunTime, (Vector2) Vector3.Normalize(hit.collider.bounds.center - hit.point) * stunForce);
+				if (stunPlayer) tempPlayer.Hit(stunTime, (Vector2) Vector3.Normalize(hit.collider.bounds.center - hit.point) * stunForce, -4);
 				else {
 					tempPlayer.Kill(tempPlayer.transform.position, 0f);
 					AchievementTracker.CompleteAchievement("gnvt");

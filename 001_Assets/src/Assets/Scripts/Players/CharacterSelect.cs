@@ -98,7 +98,7 @@ public class CharacterSelect : MonoBehaviour
 
 
         int gamepad = InputParser.GetGamePad() == -1 ? 0 : InputParser.GetGamePad();
-        if (playerNum == gamepad && gameManager.gameMode == GameManager.GameMode.COLOURMASTER)
+        if (playerNum == gamepad && gameManager.IsItCMaster())
         {
             currentColour = playerNum;
             costumesManager.SetColor(playerNum, 9, true); // Set color to black
@@ -449,9 +449,9 @@ public class CharacterSelect : MonoBehaviour
                         int gamepad = InputParser.GetGamePad() == -1 ? 0 : InputParser.GetGamePad();
                         if (owned && InputParser.GetMenuBackDown(controllerNum, false) && currentColour != -1 && cooldownTimer == 0) // change state to characterSelect : to everyone, must hold to ensure wasn't intentionally placed
                         {
-                            if (playerNum != gamepad || gameManager.gameMode != GameManager.GameMode.COLOURMASTER)
+                            if (playerNum != gamepad || !gameManager.IsItCMaster())
                             {
-                                if (gameManager.gameMode == GameManager.GameMode.COLOURMASTER && playerNum == InputParser.GetGamePad())
+                                if (gameManager.IsItCMaster() && playerNum == InputParser.GetGamePad())
                                 {
                                     costumesManager.IWantOut();
                                     

@@ -43,7 +43,7 @@ public class Checkpoint : MonoBehaviour {
 						CreateTransition (mc.playerNum);
 
 						if (gameManager.gameMode != 0 && gameManager.gameMode != 5) {
-							StatTracker.ModStat ("numComplete");
+							StatTracker.ModStat ("numComplete", 1);
 						}
 					}else{
 						if(levelManager.colourmasterFirstPlayer == -1){

@@ -59,7 +59,7 @@ public class MenuObjectRunbow : MenuObject
                 CharacterSelect[] tempCharSelects = FindObjectsOfType<CharacterSelect>();
                 foreach (CharacterSelect c in tempCharSelects)
                 {
-                    bool ready = c.state > CharacterSelect.State.NONE;
+                    bool ready = c.state > CharacterSelectStates.inactive;
                     gameManagerView.RPC("SetReadyPlayers", PhotonTargets.MasterClient, c.playerNum, ready);
                     if (ready)
                         NetworkManager.instance.photonView.RPC("AddPlayerToLists", PhotonTargets.All, c.playerNum, NetworkManager.playersControl[c.playerNum], NetworkManager.playerNames[c.playerNum], 0);

@@ -207,6 +207,7 @@ public class GameManager : Photon.MonoBehaviour
         {
             instance = this; //Define instance as the GameManager we're currently on
             LocalizationDictionary.PrepareDictionaries();
+            StatTracker.Init();
             DontDestroyOnLoad(gameObject); //Sets this to not be destroyed when reloading the scene
         }
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class CostumesManager : MonoBehaviour {
+public partial class CostumesManager : MonoBehaviour {
 	public Costume[] costumes;
 	public bool noCharacterSelect;
 	public GameObject transition;

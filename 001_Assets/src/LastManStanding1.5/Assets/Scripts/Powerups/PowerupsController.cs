@@ -205,7 +205,7 @@ public class PowerupsController : MonoBehaviour {
 				currentPowerup = selectedOption;
 			} else if (specificPowerup) {
 				currentPowerup = whichSpecificPowerup;
-			} else if (gameManager.powerupPackage != PowerupPackagesTypes.mixed && gameManager.gameMode != 2 && gameManager.gameMode != 4) {
+			} else if (gameManager.powerupPackage != PowerupPackageTypes.mixed && gameManager.gameMode != 2 && gameManager.gameMode != 4) {
 				if (players.Length == 1 && currentPackage.superSpeedIfAlone) {
 					currentPowerup = PowerupTypes.speedBoost;
 				} else {
