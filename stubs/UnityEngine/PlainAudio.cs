@@ -133,6 +133,9 @@ namespace UnityEngine
 
 		public static void End(string deviceName) { clip = null; }
 
+		// Driver: the clip the device records into, for a test to write sound into with SetData.
+		public static AudioClip recordingClip { get { return clip; } }
+
 		public static bool IsRecording(string deviceName)
 		{
 			return clip != null && (looping || Elapsed() < clip.samples);

@@ -10,6 +10,9 @@ public class MicInput : MonoBehaviour {
 	private float dbScale;
 	
 	void Start () {
+		CheckSampleRate();
+		clip = Microphone.Start(null, true, clipLength, sampleRate);
+		samples = new float[(int)(analysisWindow * sampleRate)];
 	}
 	
 	void Update () {
