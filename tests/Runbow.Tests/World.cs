@@ -68,10 +68,12 @@ public static class World
 		Engine.Step();
 	}
 
-	/// <summary>Boots and does what the logo scene does: the transition to the main menu.</summary>
-	public static void ToMainMenu(bool keepSave = false)
+	/// <summary>Boots and does what the logo scene does: the transition to the main menu, built by buildMenu if given.</summary>
+	public static void ToMainMenu(bool keepSave = false, Action buildMenu = null)
 	{
 		Boot(keepSave);
+		if (buildMenu != null)
+			Engine.RegisterScene(global::Boot.MainMenu, "MenuPress", buildMenu);
 		GameManager.instance.BackToMenu();
 		GameManager.instance.CreateTransition();
 		FinishTransition();
