@@ -33,7 +33,7 @@ public static class Boot
 	}
 
 	/// <summary>Scene 0: the managers that live through the whole game.</summary>
-	static void BuildBootScene()
+	public static void BuildBootScene()
 	{
 		GameObject managers = new GameObject("_GameManager");
 		GameManager game = managers.AddComponent<GameManager>();

@@ -53,25 +53,30 @@ public static class World
 		Engine.Reset();
 		foreach (KeyValuePair<FieldInfo, object> field in statics)
 			field.Key.SetValue(null, Copy(field.Value));
-		WiiUAocPlugin.ClearPurchasesForTest();
 		SaveManager.path = save;
 	}
 
-	/// <summary>Loads scene 0 and runs its first frame; without keepSave the save file is deleted first, as on a new console.</summary>
-	public static void Boot(bool keepSave = false)
+	/// <summary>Loads scene 0 and runs its first frame. Without keepSave it is a new console: no save file, nothing bought.
+	/// managers, if given, sets inspector data of "_GameManager" that the repo does not hold, before its Awake.</summary>
+	public static void Boot(bool keepSave = false, Action<GameObject> managers = null)
 	{
 		NewStart();
 		if (!keepSave)
+		{
 			File.Delete(save);
+			WiiUAocPlugin.ClearPurchasesForTest();
+		}
 		global::Boot.RegisterScenes();
+		if (managers != null)
+			Engine.RegisterScene(0, "MenuLogo", delegate { global::Boot.BuildBootScene(); managers(GameObject.Find("_GameManager")); });
 		Engine.LoadScene(0);
 		Engine.Step();
 	}
 
 	/// <summary>Boots and does what the logo scene does: the transition to the main menu, built by buildMenu if given.</summary>
-	public static void ToMainMenu(bool keepSave = false, Action buildMenu = null)
+	public static void ToMainMenu(bool keepSave = false, Action buildMenu = null, Action<GameObject> managers = null)
 	{
-		Boot(keepSave);
+		Boot(keepSave, managers);
 		if (buildMenu != null)
 			Engine.RegisterScene(global::Boot.MainMenu, "MenuPress", buildMenu);
 		GameManager.instance.BackToMenu();
