@@ -408,7 +408,7 @@ public partial class CostumesManager : MonoBehaviour {
 					}
 					if (characterSelects[i].state == CharacterSelectStates.ready){
 						playersReady++;
-					}else if (characterSelects[i].state != CharacterSelectStates.characterSelect){
+					}else if (characterSelects[i].state != CharacterSelectStates.inactive){
 						selecting++;
 					}
 
