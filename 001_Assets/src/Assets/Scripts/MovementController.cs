@@ -611,7 +611,6 @@ public class MovementController : Photon.MonoBehaviour {
 				isGrounded = false;
 			}
 
-			gameManager.playerStats[playerNum].numPunch++;       //Tick up the player's total punch attacks
 			Punch punch = currPunch.GetComponent<Punch>();
 			punch.transform.parent = transform;													//Set the attack to the player
 			punch.transform.localRotation = Quaternion.identity;
