@@ -287,7 +287,7 @@ public class GameManager : Photon.MonoBehaviour
         {
             if (controlsInstance1)
             {
-                if(((InputParser.GetMenuNextDown(whoPaused) && InputParser.GetPause() != whoPaused) || Input.GetKeyDown(KeyCode.Keypad6)))
+                if(((InputParser.GetMenuNextDown(whoPaused, true) && InputParser.GetPause(true) != whoPaused) || Input.GetKeyDown(KeyCode.Keypad6)))
                 {
                     Destroy(controlsInstance1);
                     controlsInstance2 = (GameObject)Instantiate(controlsPrefabs[1], Camera.main.transform.position + (Vector3.forward / 2), Quaternion.identity);
@@ -296,14 +296,14 @@ public class GameManager : Photon.MonoBehaviour
             }
             else if (controlsInstance2)
             {
-                if (((InputParser.GetMenuNextDown(whoPaused) && InputParser.GetPause() != whoPaused) || Input.GetKeyDown(KeyCode.Keypad6)))
+                if (((InputParser.GetMenuNextDown(whoPaused, true) && InputParser.GetPause(true) != whoPaused) || Input.GetKeyDown(KeyCode.Keypad6)))
                 {
                     Destroy(controlsInstance2);
                 }
             }
             else if (pauseBackInstance)
             {
-                if ((InputParser.GetMenuNextDown(whoPaused) || Input.GetKeyDown(KeyCode.Keypad4)))
+                if ((InputParser.GetMenuNextDown(whoPaused, true) || Input.GetKeyDown(KeyCode.Keypad4)))
                 {
                     paused = false;
                     whoPaused = -1;
@@ -318,19 +318,19 @@ public class GameManager : Photon.MonoBehaviour
                     }
                     StartCoroutine(BackFrompause());
                 }
-                else if ((InputParser.GetMenuBackDown(whoPaused) || Input.GetKeyDown(KeyCode.Keypad6)))
+                else if ((InputParser.GetMenuBackDown(whoPaused, true) || Input.GetKeyDown(KeyCode.Keypad6)))
                 {
                     pauseInstance = (GameObject)Instantiate(pausePrefab, Camera.main.transform.position + Vector3.forward * 10, Quaternion.identity);
                     pauseInstance.transform.localScale = Vector3.Scale(pauseInstance.transform.localScale, (Vector3.right + Vector3.up) * (Camera.main.orthographicSize / 13) + Vector3.forward);
                     Destroy(pauseBackInstance);
                 }
             }
-            else if ((InputParser.GetTauntDown(whoPaused) || Input.GetKeyDown(KeyCode.Keypad6)))
+            else if ((InputParser.GetTauntDown(whoPaused, true) || Input.GetKeyDown(KeyCode.Keypad6)))
             {
                 controlsInstance1 = (GameObject)Instantiate(controlsPrefabs[0], Camera.main.transform.position + (Vector3.forward / 2), Quaternion.identity);
                 controlsInstance1.transform.localScale = Vector3.Scale(controlsInstance1.transform.localScale, (Vector3.right + Vector3.up) * (Camera.main.orthographicSize / 13) + Vector3.forward);
             }
-            else if (!pauseBackInstance && (InputParser.GetMenuBackDown(whoPaused) || Input.GetKeyDown(KeyCode.Keypad4)))
+            else if (!pauseBackInstance && (InputParser.GetMenuBackDown(whoPaused, true) || Input.GetKeyDown(KeyCode.Keypad4)))
             {
                 pauseBackInstance = (GameObject)Instantiate(pauseBackPrefab, Camera.main.transform.position + Vector3.forward * 10, Quaternion.identity);
                 pauseBackInstance.transform.localScale = Vector3.Scale(pauseBackInstance.transform.localScale, (Vector3.right + Vector3.up) * (Camera.main.orthographicSize / 13) + Vector3.forward);
@@ -340,7 +340,7 @@ public class GameManager : Photon.MonoBehaviour
             {
                 if(tempChallenge.GetState() == 1 || tempChallenge.GetState() == 2)
                 {
-                    if((InputParser.GetMenuNextDown(whoPaused) || Input.GetKeyDown(KeyCode.Keypad9)))
+                    if((InputParser.GetMenuNextDown(whoPaused, true) || Input.GetKeyDown(KeyCode.Keypad9)))
                     {
                         tempChallenge.SetState(2);
                         paused = false;
@@ -368,7 +368,7 @@ public class GameManager : Photon.MonoBehaviour
             pauseInstance.transform.position = Camera.main.transform.position + Vector3.forward * 10;
         }
 
-        int newPauser = InputParser.GetPause();
+        int newPauser = InputParser.GetPause(true);
 
         if (IsAGameRunning() && !NetworkManager.instance && LevelTransition.instance == null)
         {
