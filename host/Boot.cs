@@ -177,13 +177,15 @@ public static class Boot
 		manager.runLevels = 5;
 		manager.kingLevels = 5;
 		manager.arenaLevels = 5;
-		manager.passwordText = Child("Password", network.transform).AddComponent<MeshRenderer>();
+		manager.passwordText = Child("KeyboardPassword", network.transform).AddComponent<MeshRenderer>();
 		manager.passwordSprite = Child("PasswordSprite", network.transform).AddComponent<SpriteRenderer>();
 		manager.passwordBackground = Child("PasswordBackground", network.transform).AddComponent<SpriteRenderer>();
 		manager.errorMessageText = Text("ErrorMessage", network.transform);
 		manager.errorMessageSprite = Child("ErrorSprite", network.transform).AddComponent<SpriteRenderer>();
 		manager.errorMessageBackground = Child("ErrorBackground", network.transform).AddComponent<SpriteRenderer>();
-		manager.disconnectRenderers = new Renderer[0];
+		manager.errorMessageSprite.enabled = manager.errorMessageBackground.enabled = false;
+		manager.disconnectRenderers = new Renderer[] { Child("DisconnectQuestion", network.transform).AddComponent<SpriteRenderer>() };
+		manager.disconnectRenderers[0].enabled = false;
 		manager.goBackToMainMenu = Button("GoBackToMainMenu", network.transform, MainMenu);
 		manager.goBackToOnlineMenu = Button("GoBackToOnlineMenu", network.transform, OnlineMenu);
 		manager.goBackToCharacterSelect = Button("GoBackToCharacterSelect", network.transform, CharacterSelectScene);

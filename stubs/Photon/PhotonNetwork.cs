@@ -393,6 +393,18 @@ public static class PhotonNetwork
 		view.Execute(methodName, args ?? new object[0], sender);
 	}
 
+	// Test call: a remote player's stream for a view arrives; every script of the view's object that serializes reads it.
+	public static void ReceiveSerializeView(PhotonPlayer sender, PhotonView view, params object[] data)
+	{
+		PhotonMessageInfo info = new PhotonMessageInfo(sender, time, view);
+		foreach (UnityEngine.MonoBehaviour behaviour in view.GetComponents<UnityEngine.MonoBehaviour>())
+		{
+			System.Reflection.MethodInfo read = behaviour.GetType().GetMethod("OnPhotonSerializeView", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(PhotonStream), typeof(PhotonMessageInfo) }, null);
+			if (read != null)
+				read.Invoke(behaviour, new object[] { new PhotonStream(false, data), info });
+		}
+	}
+
 	// Test call: a remote player enters the room this client is in (OnPhotonPlayerConnected on a later frame).
 	public static PhotonPlayer AddRemotePlayer(string name)
 	{

@@ -200,12 +200,12 @@ public class NetworkManager : MonoBehaviour
                 InputParser.pause = true;
             }
             // don't want to disconnect
-            else if (askingWhetherToDisconnect && InputParser.GetMenuBackDown())
+            else if (askingWhetherToDisconnect && InputParser.GetMenuBackDown(true))
             {
                 DontDisconnect();
             }
             // do want to disconnect
-            else if (askingWhetherToDisconnect && InputParser.GetMenuNextDown() && LevelTransition.instance == null)
+            else if (askingWhetherToDisconnect && InputParser.GetMenuNextDown(true) && LevelTransition.instance == null)
             {
                 DontDisconnect();
                 Disconnect();
