@@ -909,7 +909,7 @@ public class GameManager : Photon.MonoBehaviour
             tiedPlayers[i] = false;
         }
 
-        if (levelCount == lastLevel && levelCount > 1 && gameObject.GetComponent<PlayerSpawner>().PlayersNum() > 1 && gameMode > 0 && gameMode < 4) //Don't enable ties for a one-player game
+        if (levelCount == lastLevel + scenesBeforeRun && levelCount > 1 && gameObject.GetComponent<PlayerSpawner>().PlayersNum() > 1 && gameMode > 0 && gameMode < 4) //Don't enable ties for a one-player game
         {
             for (int i = 0; i < 9; i++)
             {
@@ -937,7 +937,7 @@ public class GameManager : Photon.MonoBehaviour
             return (UnityEngine.Random.Range(randomArenaRangeLow, randomArenaRangeHigh + 1));
         }
 
-        if(gameMode == 4 && levelCount == lastLevel && levelCount > 1) //Favouring the CMaster in the finale "boss battle"
+        if(gameMode == 4 && levelCount == lastLevel + scenesBeforeRun && levelCount > 1) //Favouring the CMaster in the finale "boss battle"
         {
             int otherScores = 0;
             int myList = InputParser.GetGamePad() == -1 ? 0 : InputParser.GetGamePad();
