@@ -560,7 +560,7 @@ public class PowerupsController : MonoBehaviour {
 				yield return new WaitForSeconds(0.5f);
 				for (int i = 0; i < players.Length; i ++) {
 					if (i != controllerNum && players[i]) {
-						playerControllers [i].Mimic (playerNum, extraPunch [i]);
+						playerControllers [i].Mimic (playerNum, extraPunch [playerControllers [i].playerNum]);
 					}
 				}
 				StartCoroutine (PowerupStop (playerNum, currentPowerup, mimicrySeconds));
@@ -633,7 +633,7 @@ public class PowerupsController : MonoBehaviour {
 			for (int i = 0; i < players.Length; i ++) {
 				if (i != controllerNum && playerControllers[i] && playerControllers [i].sprite) {
 					playerControllers [i].sprite.enabled = true;
-					if (playerControllers [i].sprite.GetComponent<AnimationSetter> ().hasSuperPunch && !extraPunch [i]) {
+					if (playerControllers [i].sprite.GetComponent<AnimationSetter> ().hasSuperPunch && !extraPunch [playerControllers [i].playerNum]) {
 						playerControllers [i].sprite.GetComponent<AnimationSetter> ().SuperPunch (false);
 					}
 				}
