@@ -1,0 +1,186 @@
+using UnityEngine;
+using Xunit;
+
+// Colour platforms and moving level elements in a run level (player 0 on the GamePad).
+public class LevelElementsTests
+{
+	[Fact]
+	public void BackgroundOfAPlatformsColourTakesItAwayAndAnotherBringsItBack()
+	{
+		GameObject platform = null;
+		Levels.StartRun(1, () => {
+			Levels.BuildRunLevel(60f, -20f, -4f, 4f, 80f);
+			platform = ColourPlatform(-4f, 4f, 0f, 2);			// under the start, a pit below it
+			Levels.Platform(-4f, 4f, -6f);
+			Switching("21", 6f);
+		});
+		MovementController hue = Levels.Runner(0);
+		Levels.WaitForGo();
+		Assert.Equal(1f, hue.transform.position.y, 1);		// standing on it
+
+		Assert.True(Engine.StepUntil(() => !platform.collider.enabled, 60 * 3), "solid over background 2");
+		Assert.Equal(2, Background());
+		Engine.StepSeconds(2f);
+		Assert.Equal(-5f, hue.transform.position.y, 1);		// fell through onto the pit's floor
+
+		Assert.True(Engine.StepUntil(() => platform.collider.enabled, 60 * 7), "gone over background 1");
+		Assert.Equal(1, Background());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void PortalSendsARunnerToItsExitUnlessTheBackgroundHasItsColour()
+	{
+		GameObject portal = null;
+		Levels.StartRun(1, () => {
+			Levels.BuildRunLevel(60f, -20f, 8f, 12f, 80f);
+			Levels.Platform(8f, 12f, -6f);						// a pit with a portal at its bottom
+			GameObject exit = ColourSprite("PortalExit", new Vector3(30, 3, 0), 2);
+			portal = ColourSprite("Portal", new Vector3(10, -4.5f, 0), 2);
+			portal.transform.localScale = new Vector3(4, 3, 1);
+			portal.AddComponent<BoxCollider>().isTrigger = true;
+			portal.AddComponent<Portal>().exit = exit;
+			Switching("21", 5f);
+		});
+		MovementController hue = Levels.Runner(0);
+		Levels.WaitForGo();
+		Assert.True(Engine.StepUntil(() => Background() == 2, 60 * 2), "no background");
+		WiiUInput.SetGamePadStick(new Vector2(1, 0));
+		Assert.True(Engine.StepUntil(() => hue.transform.position.x > 8.6f, 60 * 2), "runner stuck");
+		WiiUInput.SetGamePadStick(Vector2.zero);				// drops into the pit
+		Engine.StepSeconds(1.5f);
+		Assert.Equal(-5f, hue.transform.position.y, 1);		// in the portal, over its colour
+
+		Assert.True(Engine.StepUntil(() => hue.transform.position.x == 30f, 60 * 5), "not sent to the exit");
+		Assert.Equal(1, Background());
+		Assert.Equal(1, StatTracker.GetStat("numPortal"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void LaserStunsOrKillsARunnerItHitsUnlessTheBackgroundHasItsColour()
+	{
+		Levels.StartRun(1, () => {
+			Levels.BuildRunLevel(60f);
+			Laser(10f, 2, false);
+			Laser(20f, 3, true);
+			Switching("21", 5f);
+		});
+		MovementController hue = Levels.Runner(0);
+		Levels.WaitForGo();
+		Assert.True(Engine.StepUntil(() => Background() == 2, 60 * 2), "no background");
+		WiiUInput.SetGamePadStick(new Vector2(1, 0));
+		Assert.True(Engine.StepUntil(() => hue.transform.position.x > 9.5f, 60 * 2), "runner stuck");
+		WiiUInput.SetGamePadStick(Vector2.zero);				// stops in the beam of colour 2
+		Engine.StepSeconds(1f);
+		Assert.False(hue.getStunned());
+
+		Assert.True(Engine.StepUntil(() => hue.getStunned(), 60 * 5), "not stunned");
+		Assert.Equal(1, Background());
+		Engine.StepSeconds(1.5f);
+		WiiUInput.SetGamePadStick(new Vector2(1, 0));			// on into the beam of colour 3, which kills
+		Assert.True(Engine.StepUntil(() => !hue, 60 * 2), "not killed");
+		Assert.False(GameManager.instance.playersAlive[0]);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void MovingPlatformCarriesARunnerStandingOnIt()
+	{
+		Transform platform = null, mover = null;
+		Levels.StartRun(1, () => {
+			Levels.BuildRunLevel(60f, -20f, -3f, 30f, 80f);
+			mover = new GameObject("Mover").transform;			// a TimeMove moves its children: right 3 s, back 3 s
+			TimeMove path = mover.gameObject.AddComponent<TimeMove>();
+			path.movements = new[] { Linear(3f, new Vector3(2, 0, 0)), Linear(3f, new Vector3(-2, 0, 0)) };
+			platform = Levels.Platform(-3f, 3f, 0f).transform;	// under the start
+			platform.parent = mover;
+			platform.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		});
+		MovementController hue = Levels.Runner(0);
+		Assert.True(Engine.StepUntil(() => platform.position.x >= 5.9f, 60 * 5), "platform still");
+		Assert.Equal(mover, hue.transform.parent);
+		Assert.Equal(platform.position.x, hue.transform.position.x, 1);
+		Assert.True(Engine.StepUntil(() => platform.position.x <= 0.1f, 60 * 4), "platform not back");
+		Assert.Equal(platform.position.x, hue.transform.position.x, 1);
+		Assert.Equal(1f, hue.transform.position.y, 1);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>The colour of the newest background (the nearest BackPlane), -1 before any.</summary>
+	static int Background()
+	{
+		BackPlane front = null;
+		foreach (BackPlane back in Object.FindObjectsOfType<BackPlane>())
+			if (front == null || back.transform.position.z < front.transform.position.z)
+				front = back;
+		return front == null ? -1 : front.backNumber;
+	}
+
+	/// <summary>Gives "_LevelManager" its backplane prefab: a new background every rate seconds, colours from sequence.</summary>
+	static void Switching(string sequence, float rate)
+	{
+		LevelManager level = GameObject.Find("_LevelManager").GetComponent<LevelManager>();
+		level.backplane = Backplane();
+		level.colorSequence = sequence;
+		level.switchRate = rate;
+	}
+
+	/// <summary>A coloured platform on the Platform layer from x0 to x1, its top at y, of a set colour.</summary>
+	static GameObject ColourPlatform(float x0, float x1, float y, int colour)
+	{
+		GameObject platform = Levels.Platform(x0, x1, y);
+		platform.tag = "Color Platform";
+		Platform colours = platform.AddComponent<Platform>();
+		colours.isColored = true;
+		colours.specificColor = colour;
+		return platform;
+	}
+
+	/// <summary>A sprite coloured as a platform of a set colour (portals and their exits).</summary>
+	static GameObject ColourSprite(string name, Vector3 position, int colour)
+	{
+		GameObject sprite = new GameObject(name);
+		sprite.transform.position = position;
+		sprite.AddComponent<SpriteRenderer>();
+		Platform colours = sprite.AddComponent<Platform>();
+		colours.isColored = true;
+		colours.specificColor = colour;
+		return sprite;
+	}
+
+	/// <summary>A laser of a colour at x, 9 units up, firing down, that stuns (for 1 s) or kills.</summary>
+	static void Laser(float x, int colour, bool kills)
+	{
+		GameObject laser = new GameObject("Laser");
+		laser.transform.position = new Vector3(x, 9, 0);
+		laser.transform.rotation = Quaternion.Euler(0, 0, 180);
+		laser.AddComponent<LineRenderer>();
+		Laser beam = laser.AddComponent<Laser>();
+		beam.laserInt = colour;
+		beam.stunPlayer = !kills;
+		beam.killPlayer = kills;
+		GameObject sparks = new GameObject("Sparks");
+		sparks.AddComponent<ParticleSystem>();
+		beam.sparks = Engine.Prefab(sparks);
+	}
+
+	static TimeMovement Linear(float time, Vector3 direction)
+	{
+		return new TimeMovement { time = time, linearMovement = new LinearMovement { direction = direction }, circularMovement = new CircularMovement(), sinCosMovement = new SinCosMovement() };
+	}
+
+	/// <summary>LevelManager's backplane prefab: a BackPlane on its layer, as wide as the screen and more; no sweep animation here; gone after 10 s.</summary>
+	static GameObject Backplane()
+	{
+		GameObject back = new GameObject("Backplane");
+		back.layer = LayerMask.NameToLayer("BackPlane");
+		back.transform.localScale = new Vector3(120, 1, 80);		// turned to face the camera: 120 x 80
+		back.AddComponent<BoxCollider>();
+		back.AddComponent<MeshRenderer>();
+		back.AddComponent<Animator>();
+		Engine.Prefab(back);
+		back.AddComponent<BackPlane>().lifetime = 10f;
+		return back;
+	}
+}
