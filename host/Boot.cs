@@ -112,7 +112,8 @@ public static class Boot
 		return new Costume { name = name, code = code, femaleSkeleton = female, character = character, palette = (Color[])colours.Clone() };
 	}
 
-	static LocalizedText Text(string name, Transform parent)
+	/// <summary>A child holding a TextMesh shown through LocalizedText.</summary>
+	public static LocalizedText Text(string name, Transform parent)
 	{
 		GameObject text = new GameObject(name);
 		text.transform.parent = parent;
@@ -120,7 +121,7 @@ public static class Boot
 		return text.AddComponent<LocalizedText>();
 	}
 
-	static GameObject Child(string name, Transform parent)
+	public static GameObject Child(string name, Transform parent)
 	{
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent;

@@ -22,26 +22,26 @@ public static class ChallengeScenes
 
 		ChallengeMenu menu = new GameObject("ChallengeMenu").AddComponent<ChallengeMenu>();
 		menu.cursorSpeed = 0.25f;				// seconds a move takes
-		GameObject cursor = Child("Cursor", menu.transform);
+		GameObject cursor = Boot.Child("Cursor", menu.transform);
 		cursor.AddComponent<Animator>();
 		Skeleton("CursorHue", cursor.transform, false);
 		Skeleton("CursorVal", cursor.transform, true);
-		menu.challengeManager = Engine.Prefab(Child("_ChallengeManager", null));
+		menu.challengeManager = Engine.Prefab(Boot.Child("_ChallengeManager", null));
 		menu.challengeManager.AddComponent<TextMesh>();
 		menu.challengeManager.AddComponent<ChallengeManager>();
-		menu.pauseBack = Engine.Prefab(Child("PauseBack", null));
+		menu.pauseBack = Engine.Prefab(Boot.Child("PauseBack", null));
 
 		ChallengeDisplay display = new GameObject("ChallengeDisplay").AddComponent<ChallengeDisplay>();
 		display.challengeMenu = menu;
-		display.nameText = Text("Name", display.transform).gameObject.AddComponent<LocalizedText>();
-		display.worldText = Text("World", display.transform).gameObject.AddComponent<LocalizedText>();
-		display.descriptionText = Text("Description", display.transform).gameObject.AddComponent<LocalizedText>();
-		display.clearTimesText = new[] { Text("Bronze", display.transform), Text("Silver", display.transform), Text("Gold", display.transform) };
-		display.recordText = Text("Record", display.transform);
+		display.nameText = Levels.Text("Name", display.transform).gameObject.AddComponent<LocalizedText>();
+		display.worldText = Levels.Text("World", display.transform).gameObject.AddComponent<LocalizedText>();
+		display.descriptionText = Levels.Text("Description", display.transform).gameObject.AddComponent<LocalizedText>();
+		display.clearTimesText = new[] { Levels.Text("Bronze", display.transform), Levels.Text("Silver", display.transform), Levels.Text("Gold", display.transform) };
+		display.recordText = Levels.Text("Record", display.transform);
 		display.recordMedals = new[] { Sprite("RecordMedal1", display.transform), Sprite("RecordMedal2", display.transform), Sprite("RecordMedal3", display.transform) };
-		display.medalsText = Text("Medals", display.transform);
-		display.medalIcon = Child("MedalIcon", display.transform);
-		display.medalParticle = Engine.Prefab(Child("MedalSpray", null));
+		display.medalsText = Levels.Text("Medals", display.transform);
+		display.medalIcon = Boot.Child("MedalIcon", display.transform);
+		display.medalParticle = Engine.Prefab(Boot.Child("MedalSpray", null));
 		display.difficultyColors = new[] { Color.green, Color.yellow, Color.red, Color.magenta };
 		display.coloredText = new TextMesh[0];
 		display.medals = new SpriteRenderer[0];
@@ -65,7 +65,7 @@ public static class ChallengeScenes
 
 	static GameObject Square(string name, Transform world, Vector2 coord, Vector3 position, bool unlocked)
 	{
-		GameObject square = Child(name, world);
+		GameObject square = Boot.Child(name, world);
 		square.transform.position = position;
 		square.AddComponent<SpriteRenderer>();
 		Challenge challenge = square.AddComponent<Challenge>();
@@ -74,7 +74,7 @@ public static class ChallengeScenes
 		challenge.difficulty = 0;
 		challenge.unlocked = unlocked;
 		challenge.targetScene = coord.x < 0 ? "Satura" : Target((int)coord.x, (int)coord.y);
-		challenge.medalParticle = Engine.Prefab(Child("MedalSpray", null));
+		challenge.medalParticle = Engine.Prefab(Boot.Child("MedalSpray", null));
 		challenge.medalSprite = new[] { Sprite("Medal1", square.transform), Sprite("Medal2", square.transform), Sprite("Medal3", square.transform) };
 		challenge.slotSprite = new[] { Sprite("Slot", square.transform) };
 		return square;
@@ -82,7 +82,7 @@ public static class ChallengeScenes
 
 	static void Skeleton(string name, Transform parent, bool female)
 	{
-		GameObject skeleton = Child(name, parent);
+		GameObject skeleton = Boot.Child(name, parent);
 		skeleton.AddComponent<MeshRenderer>();
 		skeleton.AddComponent<SkeletonAnimation>();
 		skeleton.AddComponent<AnimationSetter>().female = female;
@@ -90,20 +90,7 @@ public static class ChallengeScenes
 
 	static SpriteRenderer Sprite(string name, Transform parent)
 	{
-		return Child(name, parent).AddComponent<SpriteRenderer>();
-	}
-
-	static TextMesh Text(string name, Transform parent)
-	{
-		return Child(name, parent).AddComponent<TextMesh>();
-	}
-
-	static GameObject Child(string name, Transform parent)
-	{
-		GameObject child = new GameObject(name);
-		if (parent != null)
-			child.transform.parent = parent;
-		return child;
+		return Boot.Child(name, parent).AddComponent<SpriteRenderer>();
 	}
 }
 

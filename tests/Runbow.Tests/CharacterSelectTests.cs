@@ -14,10 +14,10 @@ public static class CharacterSelectScene
 		ready.activateWithStart = true;
 		ready.limitedPlayers = true;
 		ready.request = true;
-		Child("ReadyText", ready.transform).AddComponent<MeshRenderer>().enabled = false;
+		Boot.Child("ReadyText", ready.transform).AddComponent<MeshRenderer>().enabled = false;
 
 		MenuObject notEnough = new GameObject("NotEnoughPlayers").AddComponent<MenuObject>();
-		Child("NotEnoughText", notEnough.transform).AddComponent<MeshRenderer>().enabled = false;
+		Boot.Child("NotEnoughText", notEnough.transform).AddComponent<MeshRenderer>().enabled = false;
 
 		new GameObject("HoldB").AddComponent<Animator>();
 	}
@@ -35,17 +35,17 @@ public static class CharacterSelectScene
 
 		Skeleton("SpriteHue", slot.transform, false);
 		Skeleton("SpriteVal", slot.transform, true);
-		select.nameText = Text("Name", slot.transform).GetComponent<TextMesh>();
-		LocalizedText readySign = Text("ReadySign", slot.transform);
+		select.nameText = Boot.Text("Name", slot.transform).GetComponent<TextMesh>();
+		LocalizedText readySign = Boot.Text("ReadySign", slot.transform);
 		Visibility(readySign.gameObject).visibleAfterConfirmation = true;
 		select.readySign = readySign.gameObject;
 
-		select.animatedController = Child("AnimatedController", slot.transform);
-		Child("Hand", select.animatedController.transform).AddComponent<Animator>();
+		select.animatedController = Boot.Child("AnimatedController", slot.transform);
+		Boot.Child("Hand", select.animatedController.transform).AddComponent<Animator>();
 		Appearance(select.animatedController, false);
-		select.controllerAppearance = new[] { Appearance(Child("ControllerIcon", slot.transform), true) };
+		select.controllerAppearance = new[] { Appearance(Boot.Child("ControllerIcon", slot.transform), true) };
 
-		GameObject frame = Child("Frame", slot.transform);
+		GameObject frame = Boot.Child("Frame", slot.transform);
 		frame.AddComponent<SpriteRenderer>();
 		ColoredObject colour = frame.AddComponent<ColoredObject>();
 		colour.lookAt = slot;
@@ -54,7 +54,7 @@ public static class CharacterSelectScene
 
 	static void Skeleton(string name, Transform parent, bool female)
 	{
-		GameObject skeleton = Child(name, parent);
+		GameObject skeleton = Boot.Child(name, parent);
 		skeleton.AddComponent<MeshRenderer>();
 		skeleton.AddComponent<SkeletonAnimation>();
 		skeleton.AddComponent<AnimationSetter>().female = female;
@@ -63,8 +63,8 @@ public static class CharacterSelectScene
 	static ControllerAppearance Appearance(GameObject holder, bool shownBySelectState)
 	{
 		ControllerAppearance appearance = holder.AddComponent<ControllerAppearance>();
-		appearance.channel = Child("Channel", holder.transform).AddComponent<SpriteRenderer>();
-		appearance.controller = Child("Controller", holder.transform).AddComponent<SpriteRenderer>();
+		appearance.channel = Boot.Child("Channel", holder.transform).AddComponent<SpriteRenderer>();
+		appearance.controller = Boot.Child("Controller", holder.transform).AddComponent<SpriteRenderer>();
 		if (shownBySelectState)
 		{
 			Visibility(appearance.channel.gameObject).visibleOnCharacterSelect = true;
@@ -78,21 +78,6 @@ public static class CharacterSelectScene
 	static CharacterSelectVisibility Visibility(GameObject go)
 	{
 		return go.AddComponent<CharacterSelectVisibility>();
-	}
-
-	static LocalizedText Text(string name, Transform parent)
-	{
-		GameObject text = Child(name, parent);
-		text.AddComponent<MeshRenderer>();
-		text.AddComponent<TextMesh>();
-		return text.AddComponent<LocalizedText>();
-	}
-
-	static GameObject Child(string name, Transform parent)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent;
-		return child;
 	}
 }
 

@@ -116,7 +116,7 @@ public static class Levels
 		grid.levelNameSecondText = Text("LevelNameSecond", grid.transform);
 		grid.runTeamScore = Text("RunTeamScore", grid.transform);
 		grid.colourMasterScore = Text("ColourMasterScore", grid.transform);
-		grid.adventureScorecard = Child("AdventureScorecard", grid.transform).AddComponent<SpriteRenderer>();
+		grid.adventureScorecard = Boot.Child("AdventureScorecard", grid.transform).AddComponent<SpriteRenderer>();
 		grid.adventureScorecard.enabled = false;
 		grid.adventureName = Text("AdventureName", grid.transform).gameObject.AddComponent<LocalizedText>();
 		grid.countdownPrefab = Engine.Prefab(Text("Countdown", null).gameObject);
@@ -124,14 +124,14 @@ public static class Levels
 		go.gameObject.AddComponent<LocalizedText>();
 		grid.goPrefab = Engine.Prefab(go.gameObject);
 		GameObject card = Text("Scorecard", null).gameObject;
-		Child("Scorebox", card.transform).AddComponent<SpriteRenderer>();
+		Boot.Child("Scorebox", card.transform).AddComponent<SpriteRenderer>();
 		Skeleton("GhostHue", card.transform, false, false);
 		Skeleton("GhostVal", card.transform, true, false);
 		grid.scorecardPrefab = Engine.Prefab(card);
 
 		for (int i = 0; i < 9; i++)
 		{
-			GameObject spawn = Child("Spawnpoint" + i, grid.transform);
+			GameObject spawn = Boot.Child("Spawnpoint" + i, grid.transform);
 			spawn.tag = "Spawnpoint";
 			spawn.transform.position = new Vector3(-2f * i, 1, 0);
 		}
@@ -252,7 +252,7 @@ public static class Levels
 
 	static GameObject Skeleton(string name, Transform parent, bool female, bool animated)
 	{
-		GameObject skeleton = Child(name, parent);
+		GameObject skeleton = Boot.Child(name, parent);
 		skeleton.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f);
 		skeleton.AddComponent<MeshRenderer>();
 		skeleton.AddComponent<SkeletonAnimation>();
@@ -262,16 +262,9 @@ public static class Levels
 		return skeleton;
 	}
 
-	static TextMesh Text(string name, Transform parent)
+	/// <summary>A child holding a plain TextMesh.</summary>
+	public static TextMesh Text(string name, Transform parent)
 	{
-		return Child(name, parent).AddComponent<TextMesh>();
-	}
-
-	static GameObject Child(string name, Transform parent)
-	{
-		GameObject child = new GameObject(name);
-		if (parent != null)
-			child.transform.parent = parent;
-		return child;
+		return Boot.Child(name, parent).AddComponent<TextMesh>();
 	}
 }
