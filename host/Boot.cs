@@ -128,13 +128,15 @@ public static class Boot
 		return child;
 	}
 
-	static GameObject Skeleton(string name, Transform parent)
+	/// <summary>A Spine skeleton child as the game's characters have it; animated ones follow an Animator.</summary>
+	public static GameObject Skeleton(string name, Transform parent, bool female = false, bool animated = true)
 	{
 		GameObject skeleton = Child(name, parent);
 		skeleton.AddComponent<MeshRenderer>();
 		skeleton.AddComponent<SkeletonAnimation>();
-		skeleton.AddComponent<Animator>();
-		skeleton.AddComponent<AnimationSetter>();
+		if (animated)
+			skeleton.AddComponent<Animator>();
+		skeleton.AddComponent<AnimationSetter>().female = female;
 		return skeleton;
 	}
 

@@ -24,8 +24,8 @@ public static class ChallengeScenes
 		menu.cursorSpeed = 0.25f;				// seconds a move takes
 		GameObject cursor = Boot.Child("Cursor", menu.transform);
 		cursor.AddComponent<Animator>();
-		Skeleton("CursorHue", cursor.transform, false);
-		Skeleton("CursorVal", cursor.transform, true);
+		Boot.Skeleton("CursorHue", cursor.transform, false, false);
+		Boot.Skeleton("CursorVal", cursor.transform, true, false);
 		menu.challengeManager = Engine.Prefab(Boot.Child("_ChallengeManager", null));
 		menu.challengeManager.AddComponent<TextMesh>();
 		menu.challengeManager.AddComponent<ChallengeManager>();
@@ -78,14 +78,6 @@ public static class ChallengeScenes
 		challenge.medalSprite = new[] { Sprite("Medal1", square.transform), Sprite("Medal2", square.transform), Sprite("Medal3", square.transform) };
 		challenge.slotSprite = new[] { Sprite("Slot", square.transform) };
 		return square;
-	}
-
-	static void Skeleton(string name, Transform parent, bool female)
-	{
-		GameObject skeleton = Boot.Child(name, parent);
-		skeleton.AddComponent<MeshRenderer>();
-		skeleton.AddComponent<SkeletonAnimation>();
-		skeleton.AddComponent<AnimationSetter>().female = female;
 	}
 
 	static SpriteRenderer Sprite(string name, Transform parent)

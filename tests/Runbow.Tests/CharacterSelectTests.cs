@@ -33,8 +33,8 @@ public static class CharacterSelectScene
 		select.countdownTime = 0.2f;
 		select.controllerAnimationTime = 0.5f;
 
-		Skeleton("SpriteHue", slot.transform, false);
-		Skeleton("SpriteVal", slot.transform, true);
+		Boot.Skeleton("SpriteHue", slot.transform, false, false);
+		Boot.Skeleton("SpriteVal", slot.transform, true, false);
 		select.nameText = Boot.Text("Name", slot.transform).GetComponent<TextMesh>();
 		LocalizedText readySign = Boot.Text("ReadySign", slot.transform);
 		Visibility(readySign.gameObject).visibleAfterConfirmation = true;
@@ -50,14 +50,6 @@ public static class CharacterSelectScene
 		ColoredObject colour = frame.AddComponent<ColoredObject>();
 		colour.lookAt = slot;
 		colour.textureBasedOnPlayer = new Sprite[0];
-	}
-
-	static void Skeleton(string name, Transform parent, bool female)
-	{
-		GameObject skeleton = Boot.Child(name, parent);
-		skeleton.AddComponent<MeshRenderer>();
-		skeleton.AddComponent<SkeletonAnimation>();
-		skeleton.AddComponent<AnimationSetter>().female = female;
 	}
 
 	static ControllerAppearance Appearance(GameObject holder, bool shownBySelectState)

@@ -28,8 +28,8 @@ public class GalleryTests
 		viewer.myVideo = Child<MeshRenderer>("Video", v);
 		viewer.myVideo.gameObject.AddComponent<AudioSource>();
 		viewer.descriptionText = Child<LocalizedText>("Description", v).gameObject;
-		viewer.myHue = Skeleton("Hue", v, false);
-		viewer.myVal = Skeleton("Val", v, true);
+		viewer.myHue = Boot.Skeleton("Hue", v, false, false);
+		viewer.myVal = Boot.Skeleton("Val", v, true, false);
 		viewer.characterName = Child<LocalizedText>("CharacterName", v);
 		viewer.gameName = new[] { Child<LocalizedText>("GameName1", v), Child<LocalizedText>("GameName2", v), Child<LocalizedText>("GameName3", v) };
 		viewer.characterBackgrounds = new[] { Child<SpriteRenderer>("CharacterBackground", v), Child<SpriteRenderer>("CharacterFrame", v) };
@@ -68,14 +68,6 @@ public class GalleryTests
 		if (typeof(T) == typeof(LocalizedText))
 			child.AddComponent<TextMesh>();
 		return child.AddComponent<T>();
-	}
-
-	static GameObject Skeleton(string name, Transform parent, bool female)
-	{
-		MeshRenderer skeleton = Child<MeshRenderer>(name, parent);
-		skeleton.gameObject.AddComponent<SkeletonAnimation>();
-		skeleton.gameObject.AddComponent<AnimationSetter>().female = female;
-		return skeleton.gameObject;
 	}
 
 	static void Press(WiiUGamePadButton button)

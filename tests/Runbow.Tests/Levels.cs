@@ -252,13 +252,8 @@ public static class Levels
 
 	static GameObject Skeleton(string name, Transform parent, bool female, bool animated)
 	{
-		GameObject skeleton = Boot.Child(name, parent);
+		GameObject skeleton = Boot.Skeleton(name, parent, female, animated);
 		skeleton.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f);
-		skeleton.AddComponent<MeshRenderer>();
-		skeleton.AddComponent<SkeletonAnimation>();
-		if (animated)
-			skeleton.AddComponent<Animator>();
-		skeleton.AddComponent<AnimationSetter>().female = female;
 		return skeleton;
 	}
 
