@@ -6,18 +6,20 @@ using UnityEngine;
 
 public static class Boot
 {
-	// The build list. Scene numbers GameManager reads from its inspector point into it.
+	// The build list. Scene numbers GameManager reads from its inspector point into it. Each kind of level has
+	// five scenes: a public online game draws its five levels (NetworkManager's runLevels, ...) without repeats.
 	public const int MainMenu = 2, CharacterSelectScene = 3, OnlineMenu = 5, GameSettings = 6, Options = 7,
 		Gallery = 8, VictoryScreen = 9, ExplainAdventure = 10, ChallengeMenu = 11, SpaceChallengeMenu = 13,
-		Bowhemoth = 15, ExplainColourmaster = 16, RunEasy = 18, RunMedium = 20, RunHard = 22, Arena = 24,
-		Koth = 26, BH1 = 28;
+		Bowhemoth = 15, ExplainColourmaster = 16, RunEasy = 18, RunMedium = 23, RunHard = 28, Arena = 33,
+		Koth = 38, BH1 = 43;
 
 	static readonly string[] sceneNames = {
 		"MenuLogo", "MenuLogos", "MenuPress", "MenuCharacterSelect", "Loading", "MenuOnline", "MenuGameSettings",
 		"MenuOptions", "MenuGallery", "MenuPressScore", "MenuExplainAdventure", "MenuChallenge", "AdventureIntroAnim",
 		"MenuSpace", "SpaceIntroAnim", "BowhemothStartAnim", "MenuExplainColourmaster", "MenuControllers",
-		"RunEasy1", "RunEasy2", "RunMedium1", "RunMedium2", "RunHard1", "SpaceRun1", "Arena1", "Arena2",
-		"Koth1", "Koth2", "BH1", "BH2", "BH3"
+		"RunEasy1", "RunEasy2", "RunEasy3", "RunEasy4", "RunEasy5", "RunMedium1", "RunMedium2", "RunMedium3",
+		"RunMedium4", "RunMedium5", "RunHard1", "RunHard2", "RunHard3", "RunHard4", "SpaceRun1", "Arena1", "Arena2",
+		"Arena3", "Arena4", "Arena5", "Koth1", "Koth2", "Koth3", "Koth4", "Koth5", "BH1", "BH2", "BH3"
 	};
 
 	public static readonly Color[] colours = {
@@ -58,16 +60,16 @@ public static class Boot
 		game.spaceChallengeMenuNumber = SpaceChallengeMenu;
 		game.bowhemothNumber = Bowhemoth;
 		game.randomRunEasyLow = RunEasy;
-		game.randomRunEasyHigh = RunEasy + 1;
+		game.randomRunEasyHigh = RunEasy + 4;
 		game.randomRunMediumLow = RunMedium;
-		game.randomRunMediumHigh = RunMedium + 1;
+		game.randomRunMediumHigh = RunMedium + 4;
 		game.randomRunHardLow = RunHard;
-		game.randomRunHardHigh = RunHard + 1;
+		game.randomRunHardHigh = RunHard + 4;
 		game.randomArenaRangeLow = Arena;
-		game.randomArenaRangeHigh = Arena + 1;
+		game.randomArenaRangeHigh = Arena + 4;
 		game.randomKothRangeLow = Koth;
-		game.randomKothRangeHigh = Koth + 1;
-		game.lockedLevelsSpace = new[] { RunHard + 1 };
+		game.randomKothRangeHigh = Koth + 4;
+		game.lockedLevelsSpace = new[] { RunHard + 4 };
 		game.fonts = new[] { new Font() };
 		game.jpFonts = new[] { new Font() };
 		game.secondsForBack = 1f;

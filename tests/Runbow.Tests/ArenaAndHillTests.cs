@@ -8,10 +8,10 @@ public class ArenaAndHillTests
 	public void AloneOnTheHillTheTimerRunsDownToAPointWhileTheFallenRespawn()
 	{
 		Levels.ToMainMenu(2);
-		Engine.RegisterScene(Boot.Koth, "Koth1", BuildHillLevel);
-		Engine.RegisterScene(Boot.Koth + 1, "Koth2", BuildHillLevel);
+		for (int i = 0; i < 5; i++)
+			Engine.RegisterScene(Boot.Koth + i, "Koth" + (i + 1), BuildHillLevel);
 		Levels.Play(2, -2);									// a random level from the KotH range
-		Assert.InRange(Application.loadedLevel, Boot.Koth, Boot.Koth + 1);
+		Assert.InRange(Application.loadedLevel, Boot.Koth, Boot.Koth + 4);
 		GameManager game = GameManager.instance;
 		Renderer counter = GameObject.Find("Counter").renderer;
 		TextMesh time = counter.GetComponent<TextMesh>();
@@ -54,10 +54,10 @@ public class ArenaAndHillTests
 	public void TheLastRunnerStandingInTheArenaGetsThePoint()
 	{
 		Levels.ToMainMenu(3);
-		Engine.RegisterScene(Boot.Arena, "Arena1", BuildArena);
-		Engine.RegisterScene(Boot.Arena + 1, "Arena2", BuildArena);
+		for (int i = 0; i < 5; i++)
+			Engine.RegisterScene(Boot.Arena + i, "Arena" + (i + 1), BuildArena);
 		Levels.Play(3, -3);									// a random level from the arena range
-		Assert.InRange(Application.loadedLevel, Boot.Arena, Boot.Arena + 1);
+		Assert.InRange(Application.loadedLevel, Boot.Arena, Boot.Arena + 4);
 		GameManager game = GameManager.instance;
 		Levels.WaitForGo();
 
@@ -76,7 +76,7 @@ public class ArenaAndHillTests
 
 	/// <summary>A KotH level: the run level's grid and spawn points (x = 0 down to -16) on a floor from -20 to 20, the camera
 	/// locked, and the "Hill" trigger at x = 5..15 with its counter and auras (6 s to win for 2 to 5 players, respawn after 1 s).</summary>
-	static void BuildHillLevel()
+	internal static void BuildHillLevel()
 	{
 		BuildArena();
 		GameObject.Find("_LevelManager").GetComponent<LevelManager>().lastStandingWins = false;
@@ -125,7 +125,7 @@ public class ArenaAndHillTests
 		}
 		game.CreateTransition();
 		Engine.Step();
-		Assert.InRange(LevelTransition.instance.nextLevel, Boot.Arena, Boot.Arena + 1);
+		Assert.InRange(LevelTransition.instance.nextLevel, Boot.Arena, Boot.Arena + 4);
 		Assert.True(game.isItTie());
 	}
 }

@@ -111,7 +111,7 @@ public class MenuTests
 		Assert.Equal(5, playList.Length);
 		Assert.Equal(3, playList[0]);
 		for (int i = 1; i <= 3; i++)
-			Assert.InRange(playList[i], Boot.RunEasy, Boot.RunHard);	// 23, the space run, is locked without the DLC
+			Assert.InRange(playList[i], Boot.RunEasy, Boot.RunHard + 3);	// the space run after them is locked without the DLC
 		Assert.Equal(Boot.VictoryScreen, playList[4]);
 		Assert.Empty(Engine.Errors);
 	}

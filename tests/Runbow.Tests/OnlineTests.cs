@@ -7,9 +7,9 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 // a remote console is played by the Photon stand-in's test calls (its player, its RPCs and its slot's stream).
 public class OnlineTests
 {
-	/// <summary>The main menu's Online button (parental check) opens the online menu: host a private run (selected)
-	/// and, right of it, join a public run, both for one local player.</summary>
-	static void ToOnlineMenu()
+	/// <summary>The main menu's Online button (parental check) opens the online menu: host a private game (selected)
+	/// and, right of it, join a public one, both of a mode (run) for some local players (one).</summary>
+	static void ToOnlineMenu(int mode = 1, int players = 1)
 	{
 		World.ToMainMenu(buildMenu: delegate {
 			MenuObjectRunbow online = new GameObject("Online").AddComponent<MenuObjectRunbow>();
@@ -19,10 +19,10 @@ public class OnlineTests
 			online.selected = true;
 		});
 		Engine.RegisterScene(Boot.OnlineMenu, "MenuOnline", delegate {
-			MenuObjectNetwork host = Network("HostPrivateRun");
+			MenuObjectNetwork host = Network("HostPrivateGame", mode, players);
 			host.setPrivate = host.setHost = true;
 			host.selected = true;
-			MenuObjectNetwork join = Network("JoinPublicRun");
+			MenuObjectNetwork join = Network("JoinPublicGame", mode, players);
 			join.setPublic = join.setJoin = true;
 			host.right = join.gameObject;
 			join.left = host.gameObject;
@@ -44,11 +44,11 @@ public class OnlineTests
 		Assert.Equal(Boot.OnlineMenu, Application.loadedLevel);
 	}
 
-	static MenuObjectNetwork Network(string name)
+	static MenuObjectNetwork Network(string name, int mode, int players)
 	{
 		MenuObjectNetwork button = new GameObject(name).AddComponent<MenuObjectNetwork>();
-		button.setGameMode = 1;
-		button.setNumberOfPlayers = 1;
+		button.setGameMode = mode;
+		button.setNumberOfPlayers = players;
 		button.connect = true;
 		button.transition = GameManager.instance.transition;
 		button.activateWithMenuNext = true;
@@ -141,7 +141,7 @@ public class OnlineTests
 		Tap("A");
 		World.FinishTransition();
 		int[] playList = GameManager.instance.playList;
-		Assert.InRange(Application.loadedLevel, Boot.RunEasy, Boot.RunHard + 1);
+		Assert.InRange(Application.loadedLevel, Boot.RunEasy, Boot.RunHard + 4);
 		Assert.Equal(playList[0], Application.loadedLevel);
 		Assert.Equal(new object[] { playList, 1 }, Sent("SyncPlayList").args);
 		PhotonNetwork.SentRpc transition = Sent("CreateTransition");
@@ -196,6 +196,53 @@ public class OnlineTests
 		PhotonNetwork.SentRpc join = Sent("JoinRoom");
 		Assert.Equal(new object[] { PhotonNetwork.player.ID, 1, NetworkManager.instance.myName }, join.args);
 		Assert.Equal(PhotonTargets.MasterClient, join.target);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void APublicKingGameStartsForTwoLocalPlayersAndARemoteOneAndLeavingTwiceReachesTheOnlineMenu()
+	{
+		WiiUAccountSystemPlugin.EnableParentalControlCheck(false);	// without the console's check the button goes on
+		try { ToOnlineMenu(2, 2); }
+		finally { WiiUAccountSystemPlugin.EnableParentalControlCheck(true); }
+		for (int i = 0; i < 5; i++)
+			Engine.RegisterScene(Boot.Koth + i, "Koth" + (i + 1), ArenaAndHillTests.BuildHillLevel);
+		GameObject runner = Levels.Player();
+		runner.AddComponent<PhotonView>();
+		Resources.Register("Prefabs/Player", runner);
+		WiiUInput.Connect(0, WiiUInput.Kind.Pro);
+		Right();
+		Tap("A");
+		Assert.True(Engine.StepUntil(() => NetworkManager.instance, 60 * 10), "no room");
+		PhotonPlayer remote = PhotonNetwork.AddRemotePlayer("Remote");
+		PhotonNetwork.ReceiveRpc(remote, NetworkManager.instance.photonView, "JoinRoom", remote.ID, 1, "Remote");
+
+		// The countdown starts best of 5 King levels, drawn without repeats; each console spawns its own runners.
+		Assert.True(Engine.StepUntil(() => Application.loadedLevelName.StartsWith("Koth"), 60 * 30), "no King level");
+		int[] playList = GameManager.instance.playList;
+		Assert.Equal(5, playList.Distinct().Count(level => level >= Boot.Koth && level <= Boot.Koth + 4));
+		Assert.Equal(new[] { 0, 1 }, Object.FindObjectsOfType<MovementController>().Select(mc => mc.playerNum).OrderBy(n => n));
+		PhotonView theirs = ((GameObject)Object.Instantiate(runner)).GetComponent<PhotonView>();	// the remote console's runner
+		theirs.viewID = remote.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
+		PhotonNetwork.ReceiveRpc(remote, theirs, "SyncPlayerNum", 2, false);
+		World.FinishTransition();
+		Levels.WaitForGo();
+		Assert.StartsWith("Koth", Application.loadedLevelName);
+
+		// Leaving from the level, then from the next room's character select (B held), reaches the online menu each time.
+		Tap("Plus");
+		Tap("A");
+		World.FinishTransition();
+		Assert.Equal(Boot.OnlineMenu, Application.loadedLevel);
+		Right();
+		Tap("A");
+		Assert.True(Engine.StepUntil(() => NetworkManager.instance, 60 * 10), "no second room");
+		WiiUInput.Press("gamepad", "B");
+		Engine.StepSeconds(1.5f);
+		WiiUInput.Release("gamepad", "B");
+		Tap("A");
+		World.FinishTransition();
+		Assert.Equal(Boot.OnlineMenu, Application.loadedLevel);
 		Assert.Empty(Engine.Errors);
 	}
 }

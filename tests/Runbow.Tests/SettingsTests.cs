@@ -139,7 +139,7 @@ public class SettingsTests
 		Assert.Equal(game.colourPalettes[(int)ColourPalette.nightmare].colours, game.colorSet);
 		Assert.Equal(10 + 1, game.playList.Length);	// ten easy runs, then the victory screen
 		for (int i = 0; i < 10; i++)
-			Assert.InRange(game.playList[i], Boot.RunEasy, Boot.RunEasy + 1);
+			Assert.InRange(game.playList[i], Boot.RunEasy, Boot.RunEasy + 4);
 		World.FinishTransition();	// its load flushes the save file
 		Assert.Empty(Engine.Errors);
 

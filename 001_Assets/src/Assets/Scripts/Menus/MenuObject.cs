@@ -78,6 +78,7 @@ public class MenuObject : MonoBehaviour {
 	public void UnTrigger()
 	{
 		triggered = false;
+		transitionStart = false;
 	}
 
 	void Update ()
@@ -522,6 +523,10 @@ public class MenuObject : MonoBehaviour {
 						WiiUErrorViewer.Invoke(new WiiUErrorViewerArg{ errorType = WiiUErrorViewerArg.ErrorType.ParentalControlSystemErrorCode, errorCode = 1990502 } );
 					}
 				}
+			}
+			else
+			{
+				Activate();
 			}
 		}
 		else

@@ -53,7 +53,7 @@ public class MenuObjectRunbow : MenuObject
                 gameManager.gameMode = gameMode;
             if (gameMode == 4)
                 GameManager.SetPadCam(true);
-            if (NetworkManager.instance && PhotonNetwork.isMasterClient && FindObjectOfType<CharacterSelect>())
+            if (NetworkManager.instance && !NetworkManager.disconnecting && PhotonNetwork.isMasterClient && FindObjectOfType<CharacterSelect>())
             {
                 PhotonView gameManagerView = PhotonView.Get(GameObject.Find("_GameManager"));
                 CharacterSelect[] tempCharSelects = FindObjectsOfType<CharacterSelect>();

@@ -149,6 +149,7 @@ public partial class CostumesManager : MonoBehaviour {
 
 		if (Application.loadedLevelName != "Loading"){
 			startHasBeenPressed = false;
+			noGoingBack = false;
 
 			for (var i = 0; i < 9; i++){
 				if (players != null & players.Length >= 9){
