@@ -181,6 +181,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
+		public int targetDisplay;	// the screen it draws to: 0 the TV, 1 the GamePad
 
 		// The first enabled camera on an active GameObject tagged "MainCamera".
 		public static Camera main
@@ -194,13 +195,15 @@ namespace UnityEngine
 			}
 		}
 
-		// Orthographic projection over the whole screen; z is the distance in front of the camera.
+		// Orthographic projection over the whole screen it draws to (the TV's 1280x720, the GamePad's 854x480);
+		// z is the distance in front of the camera.
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
+			float width = targetDisplay == 1 ? 854f : Screen.width, height = targetDisplay == 1 ? 480f : Screen.height;
 			float halfHeight = orthographicSize;
-			float halfWidth = halfHeight * Screen.width / Screen.height;
-			float dx = (position.x / Screen.width * 2f - 1f) * halfWidth;
-			float dy = (position.y / Screen.height * 2f - 1f) * halfHeight;
+			float halfWidth = halfHeight * width / height;
+			float dx = (position.x / width * 2f - 1f) * halfWidth;
+			float dy = (position.y / height * 2f - 1f) * halfHeight;
 			Transform t = transform;
 			return t.position + t.right * dx + t.up * dy + t.forward * position.z;
 		}

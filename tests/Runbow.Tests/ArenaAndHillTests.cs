@@ -109,7 +109,9 @@ public class ArenaAndHillTests
 	[Fact]
 	public void ATieOnTheLastLevelAfterCharacterSelectAddsATiebreak()
 	{
-		Levels.ToMainMenu(2);
+		Levels.ToMainMenu(3);
+		for (int i = 0; i < 5; i++)
+			Engine.RegisterScene(Boot.Arena + i, "Arena" + (i + 1), BuildArena);
 		GameManager game = GameManager.instance;
 		game.gameMode = 2;
 		game.setMinPlayers(1);
@@ -121,11 +123,13 @@ public class ArenaAndHillTests
 			game.CreateTransition();
 			World.FinishTransition();
 			if (scene > 0)
-				game.updateScore(scene - 1);						// one point each: a tie
+				game.updateScore(scene - 1);						// one point each for players 0 and 1: a tie
 		}
 		game.CreateTransition();
 		Engine.Step();
 		Assert.InRange(LevelTransition.instance.nextLevel, Boot.Arena, Boot.Arena + 4);
 		Assert.True(game.isItTie());
+		World.FinishTransition();
+		Assert.True(Levels.Runner(0) && Levels.Runner(1) && !Levels.Runner(2), "only the tied players run the tiebreak");
 	}
 }

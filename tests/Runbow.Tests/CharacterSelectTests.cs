@@ -89,6 +89,7 @@ public class CharacterSelectTests
 			run.playList = new[] { -1 };
 			run.createPlayList = true;
 			run.gameMode = 1;
+			run.maxPlayers = 2;
 			run.hasGMP = true;
 			run.activateWithMenuNext = true;
 			run.selected = true;
@@ -164,6 +165,9 @@ public class CharacterSelectTests
 		Assert.True(readyOffline.GetComponent<MenuObject>().selected);
 		Assert.True(readyOffline.GetComponentInChildren<Renderer>().enabled);
 		Assert.Equal("MenuCharacterSelect", Application.loadedLevelName);
+		WiiUInput.Connect(1, WiiUInput.Kind.Pro);			// a third player: the Run button takes two
+		Tap("pro1", "A");
+		Assert.Equal(CharacterSelectStates.inactive, Slot(2).state);
 
 		Tap("gamepad", "Plus");
 		World.FinishTransition();

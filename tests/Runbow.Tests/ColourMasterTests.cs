@@ -12,6 +12,9 @@ public class ColourMasterTests
 		Engine.RegisterScene(Boot.RunEasy, "RunEasy1", ColourMasterLevel);
 		Levels.Play(4, Boot.RunEasy);
 		Assert.Null(Levels.Runner(0));									// no runner for the GamePad
+		Input.SetTouches(new Touch { position = new Vector2(427, 0) });	// the top of the GamePad's panel: the top of its view
+		Assert.Equal(Camera.main.transform.position.y + Camera.main.orthographicSize, InputParser.GetTouchPos(true).y, 3);
+		Input.SetTouches();
 		ColourMasterGUI bomb = Object.FindObjectOfType<ColourMasterGUI>();
 		Engine.StepSeconds(4.5f);										// the first cooldown
 		Assert.True(bomb.Usable());
@@ -40,9 +43,9 @@ public class ColourMasterTests
 	{
 		Camera pad = GameObject.Find("_PadCamera").camera;
 		Vector3 offset = world - pad.transform.position;
-		float halfHeight = pad.orthographicSize, halfWidth = halfHeight * Screen.width / Screen.height;
-		float x = (offset.x / halfWidth + 1) / 2 * Screen.width;
-		float y = (offset.y / halfHeight + 1) / 2 * Screen.height;
+		float halfHeight = pad.orthographicSize, halfWidth = halfHeight * 854 / 480;	// the GamePad's panel
+		float x = (offset.x / halfWidth + 1) / 2 * 854;
+		float y = (offset.y / halfHeight + 1) / 2 * 480;
 		Input.SetTouches(new Touch { position = new Vector2(x, WiiUCore.GetScreenHeight(1) - y) });	// touch y runs down the GamePad
 		Engine.Step();
 	}
@@ -55,6 +58,7 @@ public class ColourMasterTests
 		main.position = new Vector3(0, 8, -10);
 		GameObject pad = new GameObject("_PadCamera");
 		pad.AddComponent<Camera>().orthographicSize = Camera.main.orthographicSize;
+		pad.camera.targetDisplay = 1;													// it draws to the GamePad
 		pad.transform.parent = main;
 		pad.transform.localPosition = Vector3.zero;
 	}

@@ -107,6 +107,27 @@ public class LevelElementsTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	[Fact]
+	public void EachJabFlipsASwitchOnceShowingOrHidingItsTargets()
+	{
+		GameObject bridge = null;
+		Levels.StartRun(1, () => {
+			Levels.BuildRunLevel();
+			bridge = Levels.Platform(20f, 30f, 4f);
+			bridge.SetActive(false);
+			GameObject lever = Levels.Trigger("Switch", 1.5f, 1f);	// in reach of a jab
+			lever.AddComponent<TriggerScript>().targets = new[] { bridge };
+		});
+		Levels.WaitForGo();
+		Levels.Tap(0, "Y");
+		Assert.True(Engine.StepUntil(() => bridge.activeSelf, 10), "no flip");
+		Assert.False(Engine.StepUntil(() => !bridge.activeSelf, 30), "one jab flipped it back");
+		Levels.Tap(0, "Y");
+		Engine.Step(10);
+		Assert.False(bridge.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
 	/// <summary>The colour of the newest background (the nearest BackPlane), -1 before any.</summary>
 	static int Background()
 	{

@@ -56,6 +56,7 @@ public class RunTests
 		Engine.Step(2);
 		Assert.True(hue.getStunned());
 		Assert.Equal(1, game.playerStats[1].numPunch);
+		Assert.Equal(1, game.playerStats[1].numPunchLanded);
 		Assert.Equal(1, game.playerStats[0].numStunned);
 		Engine.StepSeconds(0.5f);
 		Assert.True(hue.transform.position.x > 3f && hue.transform.position.y > 1.5f, "knockback");

@@ -59,7 +59,8 @@ public class PlayerSpawner : MonoBehaviour {
 		if (NetworkManager.instance) {
 			return NetworkManager.playersInGame[playerNum];
 		}
-		return GetComponent<CostumesManager>().GetReadyPlayers(playerNum);
+		GameManager gameManager = GetComponent<GameManager>();		//A tiebreak is for the tied players only
+		return GetComponent<CostumesManager>().GetReadyPlayers(playerNum) && (!gameManager.isItTie() || gameManager.getTiedPlayer(playerNum));
 	}
 
 	public int PlayersNum() {									//How many players take part

@@ -7,13 +7,20 @@ using UnityEngine;
 public class TriggerScript : MonoBehaviour
 {
 	public GameObject[] targets;
+	public float invulnerableSeconds = 0.5f;	//A punch touches it every physics step: one flip counts while this lasts
 
 	private bool on;
+	private float safeUntil;
 	private int networkNum = -1;
 	private NetworkAide networkAide;
 
 	public void Hit()
 	{
+		if(Time.timeSinceLevelLoad < safeUntil)
+		{
+			return;
+		}
+		safeUntil = Time.timeSinceLevelLoad + invulnerableSeconds;
 		if(on)
 		{
 			Disactivate(false);

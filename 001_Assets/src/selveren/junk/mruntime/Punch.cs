@@ -277,7 +277,6 @@ public class Punch : MonoBehaviour {
 		}
 		if (tempBool) {
 			PowerupHandler(tempPlayer);
-			GameManager.instance.playerStats[playerNum].numPunchLanded++;
 			if (tempPlayer.GetTaunting()) {
 				GameManager.instance.playerStats[playerNum].numPunchLandedTaunt++;
 			}

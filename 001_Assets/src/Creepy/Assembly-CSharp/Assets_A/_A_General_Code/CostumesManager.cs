@@ -989,7 +989,7 @@ public partial class CostumesManager : MonoBehaviour {
 	}
 
 	public int InSelection(){
-		return selecting;
+		return selecting + playersReady;
 	}
 
 	[RPC]
