@@ -8,8 +8,7 @@ public class ArenaAndHillTests
 	public void AloneOnTheHillTheTimerRunsDownToAPointWhileTheFallenRespawn()
 	{
 		Levels.ToMainMenu(2);
-		for (int i = 0; i < 5; i++)
-			Engine.RegisterScene(Boot.Koth + i, "Koth" + (i + 1), BuildHillLevel);
+		Levels.BuildAll(Boot.Koth, "Koth", BuildHillLevel);
 		Levels.Play(2, -2);									// a random level from the KotH range
 		Assert.InRange(Application.loadedLevel, Boot.Koth, Boot.Koth + 4);
 		GameManager game = GameManager.instance;
@@ -54,8 +53,7 @@ public class ArenaAndHillTests
 	public void TheLastRunnerStandingInTheArenaGetsThePoint()
 	{
 		Levels.ToMainMenu(3);
-		for (int i = 0; i < 5; i++)
-			Engine.RegisterScene(Boot.Arena + i, "Arena" + (i + 1), BuildArena);
+		Levels.BuildAll(Boot.Arena, "Arena", BuildArena);
 		Levels.Play(3, -3);									// a random level from the arena range
 		Assert.InRange(Application.loadedLevel, Boot.Arena, Boot.Arena + 4);
 		GameManager game = GameManager.instance;
@@ -110,8 +108,7 @@ public class ArenaAndHillTests
 	public void ATieOnTheLastLevelAfterCharacterSelectAddsATiebreak()
 	{
 		Levels.ToMainMenu(3);
-		for (int i = 0; i < 5; i++)
-			Engine.RegisterScene(Boot.Arena + i, "Arena" + (i + 1), BuildArena);
+		Levels.BuildAll(Boot.Arena, "Arena", BuildArena);
 		GameManager game = GameManager.instance;
 		game.gameMode = 2;
 		game.setMinPlayers(1);

@@ -70,6 +70,13 @@ public static class Levels
 		Play(1, Boot.RunEasy);
 	}
 
+	/// <summary>Builds every scene of one kind of level with build: the five from first, named name1..name5 as in the build list.</summary>
+	public static void BuildAll(int first, string name, Action build)
+	{
+		for (int i = 0; i < 5; i++)
+			Engine.RegisterScene(first + i, name + (i + 1), build);
+	}
+
 	/// <summary>Runs frames until the starting grid has said go (controls unlocked).</summary>
 	public static void WaitForGo()
 	{

@@ -205,8 +205,7 @@ public class OnlineTests
 		WiiUAccountSystemPlugin.EnableParentalControlCheck(false);	// without the console's check the button goes on
 		try { ToOnlineMenu(2, 2); }
 		finally { WiiUAccountSystemPlugin.EnableParentalControlCheck(true); }
-		for (int i = 0; i < 5; i++)
-			Engine.RegisterScene(Boot.Koth + i, "Koth" + (i + 1), ArenaAndHillTests.BuildHillLevel);
+		Levels.BuildAll(Boot.Koth, "Koth", ArenaAndHillTests.BuildHillLevel);
 		GameObject runner = Levels.Player();
 		runner.AddComponent<PhotonView>();
 		Resources.Register("Prefabs/Player", runner);
