@@ -21,7 +21,6 @@ public static class ChallengeScenes
 		camera.transform.position = new Vector3(0, -3, -10);
 
 		ChallengeMenu menu = new GameObject("ChallengeMenu").AddComponent<ChallengeMenu>();
-		menu.cursorSpeed = 0.25f;				// seconds a move takes
 		GameObject cursor = Boot.Child("Cursor", menu.transform);
 		cursor.AddComponent<Animator>();
 		Boot.Skeleton("CursorHue", cursor.transform, false, false);
@@ -104,7 +103,7 @@ public class ChallengeTests
 		WiiUInput.SetGamePadStick(new Vector2(0, 1));						// cursor up from (0, 0) to (0, 1)
 		Engine.Step(3);
 		WiiUInput.SetGamePadStick(Vector2.zero);
-		Engine.StepSeconds(1f);
+		Engine.StepSeconds(0.5f);										// the default cursorSpeed: 8 moves a second
 		Levels.Tap(0, "A");
 		Assert.Equal(new Vector2(0, 1), ChallengeManager.instance.challengeCoord);
 		World.FinishTransition();

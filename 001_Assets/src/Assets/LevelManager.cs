@@ -397,7 +397,8 @@ public class LevelManager : MonoBehaviour {
 			else if (Mathf.Abs(mainCamera.position.y - player.transform.position.y) > 18f)
 				zoomOut = true;
 		}
-		Camera.main.orthographicSize = Mathf.Clamp(Camera.main.orthographicSize + (BoolToFloat(zoomOut) - (BoolToFloat(zoomIn) * autoZoomSpeed * Time.deltaTime)),
+		zoomIn = !zoomOut;
+		Camera.main.orthographicSize = Mathf.Clamp(Camera.main.orthographicSize + ((BoolToFloat(zoomOut) - BoolToFloat(zoomIn)) * autoZoomSpeed * Time.deltaTime),
 			autoZoomMinMax.x, autoZoomMinMax.y);
 	}
 	int RandBackColor()

@@ -235,7 +235,7 @@ public class MenuObjectSettings : MenuObject
 			cooldownTimer = 0f;
 			if(musicVolume > 0)
 			{
-				musicVolume -= 0.05f;
+				musicVolume = Mathf.Max(musicVolume - 0.05f, 0f);
 			}else
 			{
 				musicVolume = 0f;
@@ -249,7 +249,7 @@ public class MenuObjectSettings : MenuObject
 			cooldownTimer = 0f;
 			if(sfxVolume > 0)
 			{
-				sfxVolume -= 0.05f;
+				sfxVolume = Mathf.Max(sfxVolume - 0.05f, 0f);
 			}else
 			{
 				sfxVolume = 0f;
@@ -263,7 +263,7 @@ public class MenuObjectSettings : MenuObject
 			cooldownTimer = 0f;
 			if(voicesVolume > 0)
 			{
-				voicesVolume -= 0.05f;
+				voicesVolume = Mathf.Max(voicesVolume - 0.05f, 0f);
 			}else
 			{
 				voicesVolume = 0f;
@@ -416,7 +416,7 @@ public class MenuObjectSettings : MenuObject
 			cooldownTimer = 0f;
 			if(musicVolume < 1)
 			{
-				musicVolume += 0.05f;
+				musicVolume = Mathf.Min(musicVolume + 0.05f, 1f);
 			}else
 			{
 				musicVolume = 1f;
@@ -430,7 +430,7 @@ public class MenuObjectSettings : MenuObject
 			cooldownTimer = 0f;
 			if(sfxVolume < 1)
 			{
-				sfxVolume += 0.05f;
+				sfxVolume = Mathf.Min(sfxVolume + 0.05f, 1f);
 			}else
 			{
 				sfxVolume = 1f;
@@ -444,7 +444,7 @@ public class MenuObjectSettings : MenuObject
 			cooldownTimer = 0f;
 			if(voicesVolume < 1)
 			{
-				voicesVolume += 0.05f;
+				voicesVolume = Mathf.Min(voicesVolume + 0.05f, 1f);
 			}else
 			{
 				voicesVolume = 1f;

@@ -58,7 +58,7 @@ public class FadingSprites : MonoBehaviour
 						}
 						Color newColor = new Color (mySprite.color.r, mySprite.color.g, mySprite.color.b, transparency);
 						mySprite.color = newColor;
-						if (myText != null)
+						if (myText != null && stringColours.Length > currentSprite)
 						{
 							Color newColorString = new Color(stringColours[currentSprite].r, stringColours[currentSprite].g, stringColours[currentSprite].b, transparency);
 							myText.GetComponent<TextMesh>().color = newColorString;

@@ -221,6 +221,8 @@ public class Platform : MonoBehaviour {
 			isColored = true;
 			platformNumber = gameManager.getRandColor();
 			platformColor = gameManager.getColor(platformNumber, palette);
+			isReady = true;
+			enabled = true;
 			
 			if (sprite != null) {
 				sprite.color = platformColor;
@@ -234,6 +236,7 @@ public class Platform : MonoBehaviour {
 
 			if (colliders.Length == 1) {
 				oneCollider = true;
+				centerOffset = collider.bounds.center - transform.position;
 			}
 			else {
 				for (int i = 0; i < colliders.Length; i++) {
@@ -248,15 +251,19 @@ public class Platform : MonoBehaviour {
 
 		if (gameManager.colorSet[0] == platformColor) {
 			platformColor = gameManager.colorSet[1];
+			platformNumber = 1;
 		}
 		else if (gameManager.colorSet[1] == platformColor) {
 			platformColor = gameManager.colorSet[2];
+			platformNumber = 2;
 		}
 		else if (gameManager.colorSet[2] == platformColor) {
 			platformColor = gameManager.colorSet[3];
+			platformNumber = 3;
 		}
 		else if (gameManager.colorSet[3] == platformColor) {
 			platformColor = gameManager.colorSet[0];
+			platformNumber = 0;
 		}
 
 		if (sprite != null) {

@@ -34,6 +34,7 @@ public class Portal : MonoBehaviour {
 	void Update() {
 		if (spriteColor == Color.white) {
 			spriteColor = gameObject.GetComponent<SpriteRenderer>().color;
+			particleEffects.Clear();
 			Vector3 newColor = Vector3.zero;
 			foreach (ParticleSystem x in gameObject.GetComponentsInChildren<ParticleSystem>()) {
 				newColor.x = spriteColor.r;

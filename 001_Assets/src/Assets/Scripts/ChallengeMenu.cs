@@ -424,8 +424,8 @@ public class ChallengeMenu : MonoBehaviour {
 		SaveManager.prioritySave = true;
 		managerDone = true;
 
-		if (!isSpace && !saturaUnlocked && GetChallenge (new Vector2 (5, 5)).complete && GetChallenge (new Vector2 (11, 3)).complete &&
-		    GetChallenge (new Vector2 (3, 11)).complete && GetChallenge (new Vector2 (11, 11)).complete) {
+		if (!isSpace && !saturaUnlocked && GetChallenge (new Vector2 (5, 5)).complete && GetChallenge (new Vector2 (11, 0)).complete &&
+		    GetChallenge (new Vector2 (0, 11)).complete && GetChallenge (new Vector2 (11, 11)).complete) {
 			managerDone = false;
 			StartCoroutine (UnlockSatura ());
 		}
@@ -538,7 +538,7 @@ public class ChallengeMenu : MonoBehaviour {
 
 	private void UpdateCursor() {
 		if (cursorMoving) {//Slide the cursor to the new challenge
-			moveTimer += Time.deltaTime / cursorSpeed;
+			moveTimer += Time.deltaTime * cursorSpeed;
 			cursor.position = Vector3.Lerp (GetChallenge (lastCoord).transform.position - (Vector3)cursorOffset - Vector3.forward,
 			                                GetChallenge (cursorCoord).transform.position - (Vector3)cursorOffset - Vector3.forward, moveTimer);
 			cursorMoving = moveTimer < 1f;

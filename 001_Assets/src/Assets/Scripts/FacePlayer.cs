@@ -86,7 +86,10 @@ public class FacePlayer : MonoBehaviour
 		{
 			currTarget = new Vector3(Mathf.Sin(maxFromVert*Mathf.Deg2Rad)*Mathf.Sign(currTarget.x), Mathf.Cos(maxFromVert*Mathf.Deg2Rad), 0);
 			
-			currTarget.Set(currTarget.y, -currTarget.x, currTarget.z);
+			if(useRight)
+			{
+				currTarget.Set(currTarget.y, -currTarget.x, currTarget.z);
+			}
 		}
 		
 		if(keepAway)

@@ -66,7 +66,7 @@ public class ForceZone : MonoBehaviour
 				tempPlayer = other.gameObject.GetComponent<MovementController>();
 
 				//if other gameobject is a player and was not checked before
-				if (tempPlayer != null && tempPlayer.playerNum <= 9 && !playerCheck[tempPlayer.playerNum])
+				if (tempPlayer != null && tempPlayer.playerNum < 9 && !playerCheck[tempPlayer.playerNum])
 				{
 					//apply normal force on other
 					other.rigidbody.AddForce((Vector3)force + (overRideGravity ? -Physics.gravity : Vector3.zero), forceMode);

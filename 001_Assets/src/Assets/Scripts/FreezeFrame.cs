@@ -15,7 +15,7 @@ public class FreezeFrame : MonoBehaviour
     {
 		if(instance != null && instance!=this)
 		{
-			Destroy(this.gameObject);
+			Destroy(this);
 			return;
 		}
 		instance=this;

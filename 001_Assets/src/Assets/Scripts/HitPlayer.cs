@@ -163,7 +163,7 @@ public class HitPlayer : MonoBehaviour
 			
 			if(damageBreakable)
 			{
-				if(other.tag == "Breakable")
+				if(other.tag == "Breakable" && cooldownTimer <= 0)
 				{
 					Breakable tempBreakable = other.gameObject.GetComponent<Breakable>();
 					if(tempBreakable!=null)
@@ -187,7 +187,7 @@ public class HitPlayer : MonoBehaviour
 			
 			if(damageBreakable)
 			{
-				if(other.gameObject.tag == "Breakable")
+				if(other.gameObject.tag == "Breakable" && cooldownTimer <= 0)
 				{
 					Breakable tempBreakable = other.gameObject.GetComponent<Breakable>();
 					if(tempBreakable!=null)

@@ -22,7 +22,7 @@ public class LookAtPlayer : MonoBehaviour {
 		Vector3 cam = Camera.main.transform.position;
 		Vector3 target = player.transform.position;
 		transform.position = new Vector3(Mathf.Clamp(target.x, cam.x - 22.5f + margin, cam.x + 22.5f - margin),
-			Mathf.Clamp(target.y, cam.y - 12.5f + margin, cam.y + 12f - margin), transform.position.z);
+			Mathf.Clamp(target.y, cam.y - 12.5f + margin, cam.y + 12.5f - margin), transform.position.z);
 		Vector3 direction = target - transform.position;
 		direction.z = 0;
 		if (direction != Vector3.zero) {

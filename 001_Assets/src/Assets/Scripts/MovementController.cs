@@ -333,7 +333,7 @@ public class MovementController : Photon.MonoBehaviour {
 					lastLocation = transform.position;
 				}
 				if(!isGrounded) {													//Increment the player's total flyingTime if they are not grounded
-					flyingTime += Time.fixedDeltaTime;
+					flyingTime += Time.deltaTime;
 					if(flyingTime >= 1f) {
                         if (NetworkManager.playersIControl[playerNum]) {
                             StatTracker.ModStat("flyingTime", 1);
@@ -519,7 +519,7 @@ public class MovementController : Photon.MonoBehaviour {
 
 						rigidbody.velocity = relVel;
 					} else if(Vector3.SqrMagnitude(rigidbody.velocity) > Vector3.SqrMagnitude(rigidbody.velocity + movingDir * walkSpeed)) {
-						rigidbody.velocity += moveDir * walkSpeed;
+						rigidbody.velocity += movingDir * walkSpeed;
 					}
 					
 					Debug.DrawRay(transform.position, movingDir * 4, playerColor);		//Draw debug raycasts
@@ -1265,6 +1265,7 @@ public class MovementController : Photon.MonoBehaviour {
                 rigidbody.velocity = new Vector3(bounceForce.x * dir, bounceForce.y, 0);		//Their forces are different
 				bounceTimer = 1f;								//Set a timer before they're normally killable
 			} else if (godMode) {                               //Or just return them to the level
+                camTrans = Camera.main.transform;
                 if (caught && camTrans != null) {               //If they were caught by the camera edge
                     Vector3 halloThere = camTrans.position + new Vector3(-11, 8, 10);
                     bool shwing = false;                        //Whether a backplane spot has been found

@@ -53,7 +53,7 @@ public static class MusicManager
 
 	public static string GetWhatIsPlaying()
 	{
-		return source ? playing : string.Empty;
+		return source && source.isPlaying ? playing : string.Empty;
 	}
 
 	public static float GetVolume()

@@ -189,7 +189,7 @@ public class NetworkManager : MonoBehaviour
                 && (playerPause != -1 && (whoPaused == -1 || whoPaused == playerPause)
                 || Input.GetKeyDown(KeyCode.Keypad5)) && !askingWhetherToDisconnect))
             {
-                whoPaused = (playerPause == -1) ? playerPause : 0;
+                whoPaused = (playerPause == -1) ? 0 : playerPause;
                 pressingBackTime = 0f;
                 askingWhetherToDisconnect = true;
                 for (int i = 0; i < disconnectRenderers.Length; i++)
@@ -676,17 +676,16 @@ public class NetworkManager : MonoBehaviour
             {
                 foreach (RoomInfo game in PhotonNetwork.GetRoomList())
                 {
-                    if (game.name == myPassword)
+                    if (game.name == myPassword && (int)game.customProperties["players"] + localPlayersNum <= 9)
                     {
                         found = true;
-                        if (game.playerCount + localPlayersNum <= 9)
-                            PhotonNetwork.JoinRoom(myPassword);
+                        PhotonNetwork.JoinRoom(myPassword);
                     }
                 }
             }
         }
 
-        if (!found || tries > 9)
+        if (!found)
         {
             GameManager.instance.SetErrorMessage(newErrorMessage);
             Disconnect();
@@ -1018,6 +1017,7 @@ public class NetworkManager : MonoBehaviour
         while (!available)
         {
             available = true;
+            newPassword = string.Empty;
             for (int i = 0; i < passwordLength * digits; i++)
             {
                 newPassword += UnityEngine.Random.Range(0, 10).ToString();

@@ -10,6 +10,7 @@ public class PinbowBall : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
+		prevPositions = new Vector3[savedPosNum];
 		for (int i = 0; i < savedPosNum; i++) {
 			prevPositions[i] = transform.position;
 		}
@@ -28,7 +29,7 @@ public class PinbowBall : MonoBehaviour {
 		
 		if (Input.GetKeyDown(KeyCode.Alpha4)) {
 			color++;
-			if (color >= 3) {
+			if (color > 3) {
 				color = 0;
 			}
 		}

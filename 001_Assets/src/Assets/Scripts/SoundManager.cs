@@ -27,7 +27,7 @@ public static class SoundManager
             }
             else
             {
-                PlayPitched(tempClip, isPlayer, pitch);
+                PlayPitched(tempClip, isPlayer, pitch, persist);
             }
 
             return true;
@@ -45,7 +45,7 @@ public static class SoundManager
             }
             else
             {
-                PlayPitched(tempClip, isPlayer, pitch);
+                PlayPitched(tempClip, isPlayer, pitch, persist);
             }
 
             return true;
@@ -185,7 +185,7 @@ public static class SoundManager
         return Play("GUI/MenuScroll", false, 0.9f + 0.05f * dir);
     }
 
-    private static void PlayPitched(AudioClip tempClip, bool isPlayer, float pitch)
+    private static void PlayPitched(AudioClip tempClip, bool isPlayer, float pitch, bool persist)
     {
         if (pitch < 0)
         {
@@ -193,7 +193,8 @@ public static class SoundManager
         }
         GameObject soundObject = new GameObject();
 
-        Object.DontDestroyOnLoad(soundObject);
+        if (persist)
+            Object.DontDestroyOnLoad(soundObject);
 
         soundObject.AddComponent<AudioSource>();
 

@@ -401,10 +401,12 @@ public class StartingGrid : MonoBehaviour
                         if (renderer.gameObject.name == "GhostVal" && costumesManager.GetCostume(playMove.playerNum).femaleSkeleton)
                         {
                             scoreSkeleton[i] = renderer.gameObject;
+                            renderer.enabled = true;
                         }
                         else if (renderer.gameObject.name == "GhostHue" && !costumesManager.GetCostume(playMove.playerNum).femaleSkeleton)
                         {
                             scoreSkeleton[i] = renderer.gameObject;
+                            renderer.enabled = true;
                         }
                         else if (renderer.gameObject.name == "GhostVal" || renderer.gameObject.name == "GhostHue")
                         {

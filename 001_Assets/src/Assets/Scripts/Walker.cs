@@ -201,8 +201,8 @@ public class Walker : MonoBehaviour
 		RaycastHit hit1 = new RaycastHit();
 		RaycastHit hit2 = new RaycastHit();
 		
-		bool hitting1 = Physics.Raycast(center+size.x*transform.right*transform.localScale.x, -transform.up, out hit1, 0.1f+size.y, mask);
-		bool hitting2 = Physics.Raycast(center-size.x*transform.right*transform.localScale.x, -transform.up, out hit2, 0.1f+size.y, mask);
+		bool hitting1 = Physics.Raycast(center+size.x*transform.right*Mathf.Sign(transform.localScale.x), -transform.up, out hit1, 0.1f+size.y, mask);
+		bool hitting2 = Physics.Raycast(center-size.x*transform.right*Mathf.Sign(transform.localScale.x), -transform.up, out hit2, 0.1f+size.y, mask);
 		
 		Vector3 resNorm = upDir;
 		
@@ -224,8 +224,10 @@ public class Walker : MonoBehaviour
 					Physics.Raycast(center, -transform.up, out hit2, 1+size.y, mask);
 					resNorm = hit2.normal;
 				}
-				
-				resNorm = tempNormal;
+				else
+				{
+					resNorm = tempNormal;
+				}
 			}
 			else
 			{

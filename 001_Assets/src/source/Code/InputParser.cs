@@ -57,7 +57,7 @@ public static class InputParser
 	
 	static Player[] players = new Player[9];
 	
-	static float nunchukShake = 0.0f;
+	static float[] nunchukShake = new float[9];
 	public static bool pause = false;
 	
 	public static int GetGamePad()
@@ -1820,9 +1820,9 @@ public static class InputParser
 			{
 				WiiUNunchuk nunchuk = WiiUInput.GetNunchuk(players[player].channel);
 				
-				nunchukShake = ((nunchukShake * 9) + nunchuk.accelerationValue) / 10;
+				nunchukShake[player] = ((nunchukShake[player] * 9) + nunchuk.accelerationValue) / 10;
 				
-				return nunchukShake > 2.5f;
+				return nunchukShake[player] > 2.5f;
 			}
 		}
 		return false;

@@ -41,6 +41,8 @@ public class MenuObjectGallery : MenuObject
         if (movTexture)
             if (movTexture.isPlaying)
                 movTexture.Stop();
+        if (myVideo.audio.isPlaying)
+            myVideo.audio.Stop();
 
         characterName.Erase();
         for (int i = 0; i < 3; i++)

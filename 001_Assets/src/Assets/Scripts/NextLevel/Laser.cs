@@ -177,6 +177,9 @@ public class Laser : MonoBehaviour {
 					foreach (ParticleSystem spark in sparks.GetComponentsInChildren<ParticleSystem>()) {
 						spark.particleSystem.enableEmission = false;
 					}
+					foreach (AudioSource src in gameObject.GetComponentsInChildren<AudioSource>()) {
+						src.Stop();
+					}
 					visible = false;
 				}
 				return false;
@@ -189,7 +192,7 @@ public class Laser : MonoBehaviour {
 				foreach (ParticleSystem spark in sparks.GetComponentsInChildren<ParticleSystem>()) {
 					spark.particleSystem.enableEmission = false;
 				}
-				foreach (AudioSource src in sparks.GetComponentsInChildren<AudioSource>()) {
+				foreach (AudioSource src in gameObject.GetComponentsInChildren<AudioSource>()) {
 					src.Stop();
 				}
 				visible = false;
@@ -242,9 +245,9 @@ public class Laser : MonoBehaviour {
 	
 	void DrawLaser() {
 		if (line != null) {
-			if (lastBounceCount != bounceCount) {
-				line.SetVertexCount(bounceCount + 1);
-				lastBounceCount = bounceCount;
+			if (lastBounceCount != bounceLog.Count) {
+				line.SetVertexCount(bounceLog.Count + 1);
+				lastBounceCount = bounceLog.Count;
 			}
 
 			if (lastPos != transform.position) {
@@ -254,7 +257,7 @@ public class Laser : MonoBehaviour {
 		
 			length = QuickDist(transform.position, bounceLog[0]);
 			
-			if (lastHit != bounceLog[0]) {
+			if (lastHit != bounceLog[0] || bounceLog.Count > 1) {
 				for (int i = 0; i < bounceLog.Count; i++) {
 					line.SetPosition(i + 1, bounceLog[i] - Vector3.forward);
 				}

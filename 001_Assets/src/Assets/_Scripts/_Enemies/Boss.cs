@@ -87,7 +87,7 @@ public class Boss : MonoBehaviour {
 			if (freezeTimer <= 0) {
 				if (playersFrozen) {
 					FreezePlayers (false);
-					if (attacks [currSet].playAnimationAutomatically && attacks [currSet].set [0].animation != null) {
+					if (attacks [currSet].playAnimationAutomatically && animator != null && attacks [currSet].set [0].animation != string.Empty) {
 						animator.SetTrigger (attacks [currSet].set [0].animation);
 					}
 				}
@@ -157,7 +157,7 @@ public class Boss : MonoBehaviour {
 			} else if (triggerHit && animator != null && hitAnim != string.Empty) {
 				animator.SetTrigger (hitAnim);
 			}
-		} else if (attacks [currSet].playAnimationAutomatically && attacks [currSet].set [0].animation != null) {
+		} else if (attacks [currSet].playAnimationAutomatically && animator != null && attacks [currSet].set [0].animation != string.Empty) {
 			animator.SetTrigger (attacks [currSet].set [0].animation);
 		}
 	}

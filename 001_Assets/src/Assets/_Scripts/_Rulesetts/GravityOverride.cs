@@ -12,4 +12,8 @@ public class GravityOverride : MonoBehaviour {
 	void Update () {
 		Physics.gravity = baseGravity * gravityMultiplier;
 	}
+
+	void OnDestroy () {
+		Physics.gravity = baseGravity;
+	}
 }

@@ -9,6 +9,12 @@ public class Arrow : MonoBehaviour {
 
 	void Update () {
 		if(rigidbody != null){
+			if(hitPlayer){
+				transform.position = savedPos;
+				transform.eulerAngles = savedAngle;
+				hitPlayer = false;
+			}
+
 			savedPos = transform.position;
 			savedAngle = transform.eulerAngles;
 
@@ -18,12 +24,6 @@ public class Arrow : MonoBehaviour {
 			}else if(rigidbody.velocity.x < 0f){
 				transform.eulerAngles = new Vector3(0f, 0f, -Vector3.Angle(Vector3.down, rigidbody.velocity));
 				moving = true;
-			}
-
-			if(hitPlayer){
-				transform.position = savedPos;
-				transform.eulerAngles = savedAngle;
-				hitPlayer = false;
 			}
 		}
 	}

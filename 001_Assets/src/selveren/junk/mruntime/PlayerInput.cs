@@ -75,7 +75,7 @@ public class PlayerInput : MonoBehaviour {
 						}
 					}
 					if (jumpTimer > 0) {
-						jumpTimer -= Time.fixedDeltaTime;
+						jumpTimer -= Time.deltaTime;
 					}
 					if (InputParser.GetJumpUp(playerNum) || disableControl) {
 						moveCont.jump(false);
@@ -125,6 +125,7 @@ public class PlayerInput : MonoBehaviour {
 					}
 				}else if (disableControl) {
 					moveCont.setMoving(0f);
+					moveCont.jump(false);
 				}
 				if (shakenTimes != Vector2.zero) {
 					shakenTimer -= Time.deltaTime;

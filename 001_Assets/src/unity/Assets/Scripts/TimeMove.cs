@@ -69,9 +69,9 @@ public class TimeMove : MonoBehaviour {
         {            
             foreach (TimeMovement movement in movements)
             {
-                if (movements[0].time == 0)
+                if (movement.time == 0)
                 {
-                    movements[0].time = Mathf.Infinity;
+                    movement.time = Mathf.Infinity;
                 }
             }
 
@@ -195,15 +195,15 @@ public class TimeMove : MonoBehaviour {
 
                         if (movements[current].function == MovementFunction.circular)
                         {
-                            child.position = transform.position + timeMoveHelper.getMovedSoFar() + movements[current].circularMovement.centrePoint + new Vector3((movements[current].circularMovement.centrePoint.magnitude * Mathf.Sin(angle + (counter * movements[current].circularMovement.speed / 10))), (movements[current].circularMovement.centrePoint.magnitude * Mathf.Cos(angle + (counter * movements[current].circularMovement.speed / 10))), child.position.z);
+                            child.position = Vector3.Scale(transform.position + timeMoveHelper.getMovedSoFar() + movements[current].circularMovement.centrePoint + new Vector3((movements[current].circularMovement.centrePoint.magnitude * Mathf.Sin(angle + (counter * movements[current].circularMovement.speed / 10))), (movements[current].circularMovement.centrePoint.magnitude * Mathf.Cos(angle + (counter * movements[current].circularMovement.speed / 10))), 0), Vector3.right + Vector3.up) + Vector3.forward * child.position.z;
                         }
                         else if (movements[current].function == MovementFunction.sin)
                         {
-                            child.position = transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Sin(counter * movements[current].sinCosMovement.speed / 10) / 2, child.position.z);
+                            child.position = Vector3.Scale(transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Sin(counter * movements[current].sinCosMovement.speed / 10) / 2, 0), Vector3.right + Vector3.up) + Vector3.forward * child.position.z;
                         }
                         else if (movements[current].function == MovementFunction.cos)
                         {
-                            child.position = transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Cos(counter * movements[current].sinCosMovement.speed / 10) / 2, child.position.z);
+                            child.position = Vector3.Scale(transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Cos(counter * movements[current].sinCosMovement.speed / 10) / 2, 0), Vector3.right + Vector3.up) + Vector3.forward * child.position.z;
                         }
                         timeMoveHelper.lastMovement = child.position - previousPos;
                     }
@@ -249,15 +249,15 @@ public class TimeMove : MonoBehaviour {
 
                             if (movements[current].function == MovementFunction.circular)
                             {
-                                child.position = transform.position + timeMoveHelper.getMovedSoFar() + movements[current].circularMovement.centrePoint + new Vector3((movements[current].circularMovement.centrePoint.magnitude * Mathf.Sin(angle + (counter * movements[current].circularMovement.speed / 10))), (movements[current].circularMovement.centrePoint.magnitude * Mathf.Cos(angle + (counter * movements[current].circularMovement.speed / 10))), child.position.z);
+                                child.position = Vector3.Scale(transform.position + timeMoveHelper.getMovedSoFar() + movements[current].circularMovement.centrePoint + new Vector3((movements[current].circularMovement.centrePoint.magnitude * Mathf.Sin(angle + (counter * movements[current].circularMovement.speed / 10))), (movements[current].circularMovement.centrePoint.magnitude * Mathf.Cos(angle + (counter * movements[current].circularMovement.speed / 10))), 0), Vector3.right + Vector3.up) + Vector3.forward * child.position.z;
                             }
                             else if (movements[current].function == MovementFunction.sin)
                             {
-                                child.position = transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Sin(counter * movements[current].sinCosMovement.speed / 10) / 2, child.position.z);
+                                child.position = Vector3.Scale(transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Sin(counter * movements[current].sinCosMovement.speed / 10) / 2, 0), Vector3.right + Vector3.up) + Vector3.forward * child.position.z;
                             }
                             else if (movements[current].function == MovementFunction.cos)
                             {
-                                child.position = transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Cos(counter * movements[current].sinCosMovement.speed / 10) / 2, child.position.z);
+                                child.position = Vector3.Scale(transform.position + timeMoveHelper.getMovedSoFar() + new Vector3(counter * movements[current].sinCosMovement.period, movements[current].sinCosMovement.amplitude * Mathf.Cos(counter * movements[current].sinCosMovement.speed / 10) / 2, 0), Vector3.right + Vector3.up) + Vector3.forward * child.position.z;
                             }
                             timeMoveHelper.lastMovement = child.position - previousPos;
                         }

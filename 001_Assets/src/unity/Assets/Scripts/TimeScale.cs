@@ -36,6 +36,7 @@ public class TimeScale : MonoBehaviour {
                 prevScale = transform.localScale;
                 counter = 0f;
                 firstTime = 0;
+                t = 0;
             }
             else
             {

@@ -112,7 +112,7 @@ public class GameManager : Photon.MonoBehaviour
             timeAlive = 0;
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return "NumJump: " + numJump + ", NumPunch: " + numPunch + ", NumDeath: " + numDeath + ", RunDist: " + runDist + ", TimeAlive: " + timeAlive;
         }

@@ -170,7 +170,7 @@ public partial class CostumesManager : MonoBehaviour {
 					}
 				}else{
 					MovementController movement = player.GetComponent<MovementController>();
-					if (players != null & players.Length > movement.playerNum && movement != null){
+					if (movement != null && players != null & players.Length > movement.playerNum){
 						players[movement.playerNum] = player;
 					}
 				}
@@ -1195,7 +1195,7 @@ public partial class CostumesManager : MonoBehaviour {
 				SetAppearance(number, costumes[costumeNum].code, costumes[costumeNum].femaleSkeleton);
 
 				if (players[number] != null && players[number].GetComponent<CharacterSelect>() != null){
-					players[number].GetComponent<CharacterSelect>().currentColour = requestedColours[number][costumeNum];
+					players[number].GetComponent<CharacterSelect>().currentColour = playerColors[number];
 
 				}
 			}else{
@@ -1380,12 +1380,12 @@ public partial class CostumesManager : MonoBehaviour {
 					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
 						yield break;
 					}
-					for (int j = 0; j < costumes.Length; j++){
-						if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
-							yield break;
-						}
-						photonView.RPC("SetAssignedColours", PhotonTargets.Others, i, j, assignedColours[i][j]);
+				}
+				for (int j = 0; j < costumes.Length; j++){
+					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+						yield break;
 					}
+					photonView.RPC("SetAssignedColours", PhotonTargets.Others, i, j, assignedColours[i][j]);
 				}
 
 				if (NetworkManager.playersInGame[i]){

@@ -76,6 +76,7 @@ public class PowerupsController : MonoBehaviour {
 	private bool stopTimeScaling;
 
 	private float t;
+	private float inverseT;
 	
 	// Use this for initialization
 	void Start () {
@@ -131,10 +132,10 @@ public class PowerupsController : MonoBehaviour {
 				activateInverse = false;
 				Camera.main.orthographicSize = 13;
 			} else {
-				t += Time.deltaTime * 2 / 0.01f;
-				Camera.main.orthographicSize = Mathf.Lerp (13, -13, t);
-				if (t > 1) {
-					t=0;
+				inverseT += Time.deltaTime * 2 / 0.01f;
+				Camera.main.orthographicSize = Mathf.Lerp (13, -13, inverseT);
+				if (inverseT > 1) {
+					inverseT=0;
 					activateInverse = false;
 					if (!stopTimeScaling) {
 						Time.timeScale = 1;
@@ -146,10 +147,10 @@ public class PowerupsController : MonoBehaviour {
 				disactivateInverse = false;
 				Camera.main.orthographicSize = 13;
 			} else {
-				t += Time.deltaTime * 2 / 0.01f;
-				Camera.main.orthographicSize = Mathf.Lerp (-13, 13, t);
-				if (t > 1) {
-					t=0;
+				inverseT += Time.deltaTime * 2 / 0.01f;
+				Camera.main.orthographicSize = Mathf.Lerp (-13, 13, inverseT);
+				if (inverseT > 1) {
+					inverseT=0;
 					disactivateInverse = false;
 					if (!stopTimeScaling) {
 						Time.timeScale = 1;

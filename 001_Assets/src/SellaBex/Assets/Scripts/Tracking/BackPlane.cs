@@ -176,7 +176,7 @@ public class BackPlane : MonoBehaviour
 			}
 			else if (this.transition == 4)
 			{
-				base.transform.position = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y - 55f, 21f);
+				base.transform.position = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y + 55f, 21f);
 				this.tempAnimator.SetTrigger("SweepDown");
 			}
 			else if (this.transition == 5)
