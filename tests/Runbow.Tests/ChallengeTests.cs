@@ -127,6 +127,42 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void FinishingTheForestUnlocksItsPosterThenSaturaWithTheCornersDone()
+	{
+		Levels.ToMainMenu(1);
+		Engine.RegisterScene(Boot.ChallengeMenu, "MenuChallenge", ChallengeScenes.BuildMap);
+		Engine.RegisterScene(ChallengeScenes.Level, ChallengeScenes.Target(0, 0), () => {
+			Levels.BuildRunLevel(30f);
+			new GameObject("InfiniteRunner").AddComponent<InfiniteRunner>().runDir = 1;
+		});
+		bool[] unlocked = new bool[145], complete = new bool[145];			// 12x12, then Satura
+		float[] record = new float[145];
+		for (int i = 0; i < 145; i++)
+		{
+			unlocked[i] = i < 144;
+			complete[i] = (i % 12 < 6 && i / 12 < 6 && i > 0) || i == 11 || i == 132 || i == 143;	// the forest but (0, 0); (11, 0), (0, 11), (11, 11)
+			record[i] = complete[i] ? 20f : -1f;								// the map reads completion from the records
+		}
+		SaveManager.SaveBoolArray("ChallengeUnlocked", unlocked);
+		SaveManager.SaveBoolArray("ChallengeComplete", complete);
+		SaveManager.SaveFloatArray("ChallengeRecord", record);
+		SaveManager.SaveBool("AdventureFirstTime", true);					// no first-visit intro
+		GameManager.instance.CreateTransition(-7, Boot.ChallengeMenu);
+		World.FinishTransition();
+		Levels.Tap(0, "A");													// the cursor starts on (0, 0)
+		World.FinishTransition();
+		Levels.WaitForGo();
+		Assert.True(Engine.StepUntil(() => LevelTransition.instance, 60 * 10), "no finish");
+		World.FinishTransition();
+		Engine.StepSeconds(20f);											// medals, the forest poster, then Satura
+
+		World.NewStart();													// read back from the save file
+		Assert.True(SaveManager.LoadBool("PosterUnlocked0"));
+		Assert.True(SaveManager.LoadBool("SaturaUnlocked"), "Satura unlocked after the poster");
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void JumpLimitStopsJumpsOnceUsedUp()
 	{
 		Levels.StartRun(1, () => {

@@ -123,4 +123,27 @@ public class GalleryTests
 		Assert.False(viewer.mySprite.enabled);
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Fact]
+	public void MovingOnFromAPlayingVideoStopsItsSound()
+	{
+		World.ToMainMenu(buildMenu: MainMenuScene);
+		Engine.RegisterScene(Boot.Gallery, "MenuGallery", GalleryScene);
+		MovieTexture trailer = new MovieTexture { audioClip = new AudioClip { length = 60 } };
+		Resources.Register("Gallery/Trailer", trailer);
+		foreach (string item in new[] { "ART_001 Run GMP Gallery", "VID_Trailer", "ART_002 King of the Hill GMP Gallery" })
+			UnlockTracker.SetUnlocked(item);
+		WiiUInput.ConnectGamePad();
+		Press(WiiUGamePadButton.A);	// joins
+		Press(WiiUGamePadButton.A);	// the gallery button
+		World.FinishTransition();
+		Press(WiiUGamePadButton.A);	// the first picture
+
+		Stick(new Vector2(1, 0));	// the video, with its sound
+		Assert.True(trailer.isPlaying && viewer.myVideo.audio.isPlaying);
+		Stick(new Vector2(1, 0));	// past the locked animatic: the next picture
+		Assert.Equal("002 King of the Hill GMP Gallery", viewer.mySprite.sprite.name);
+		Assert.False(trailer.isPlaying || viewer.myVideo.audio.isPlaying);
+		Assert.Empty(Engine.Errors);
+	}
 }

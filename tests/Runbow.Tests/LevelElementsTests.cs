@@ -128,6 +128,70 @@ public class LevelElementsTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	[Fact]
+	public void LaserLineFollowsItsBouncesOffMirrorsUpToItsBounceLimit()
+	{
+		LineRenderer line = null, limited = null;
+		Transform ceiling = null;
+		Levels.StartRun(1, () => {
+			Levels.BuildRunLevel(60f);
+			Levels.Platform(8f, 12f, 2f).name = "Mirror";
+			Transform mover = new GameObject("Mover").transform;	// a ceiling rising 2 a second over the mirror
+			mover.gameObject.AddComponent<TimeMove>().movements = new[] { Linear(10f, new Vector3(0, 2, 0)) };
+			ceiling = Levels.Platform(8f, 12f, 20f).transform;
+			ceiling.parent = mover;
+			line = Laser(10f, 2, false);
+			Levels.Platform(-12f, -8f, 2f).name = "Mirror";		// behind the start
+			limited = Laser(-10f, 2, false);
+			limited.GetComponent<Laser>().bounceLimit = 1;
+		});
+		foreach (Laser laser in Object.FindObjectsOfType<Laser>())
+			laser.reflectEnabled = true;
+		Levels.WaitForGo();
+		Assert.Equal(new Vector3(10, 2, -1), line.positions[1]);		// down onto the mirror, back up to the ceiling
+		Engine.StepSeconds(1f);
+		Assert.Equal(ceiling.collider.bounds.min.y, line.positions[2].y, 1);
+		Assert.Equal(new[] { new Vector3(-10, 9, -1), new Vector3(-10, 2, -1) }, limited.positions);	// no vertex left over at the limit
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ATurretTurnsNoFurtherThanItsLimitAndGrowingOrCirclingElementsKeepTheirPaceAndDepth()
+	{
+		Transform turret = null, grower = null, cart = null;
+		Levels.StartRun(1, () => {
+			Levels.BuildRunLevel(60f);
+			turret = new GameObject("Turret").transform;			// right of and above the runner, up to 45° off upright
+			turret.position = new Vector3(10, 9, 0);
+			FacePlayer aim = turret.gameObject.AddComponent<FacePlayer>();
+			aim.maxFromVert = 45;
+			aim.maxSpeed = 1000;
+			grower = new GameObject("Grower").transform;			// from nothing to 1 in 1 s, then to 3 in 2 s
+			TimeScale scale = grower.gameObject.AddComponent<TimeScale>();
+			scale.firstTime = 1;
+			scale.firstScale = Vector2.one;
+			scale.times = new[] { 2f };
+			scale.scales = new[] { new Vector2(3, 3) };
+			Transform wheel = new GameObject("Wheel").transform;	// a circle of radius 2 at depth 1
+			wheel.position = new Vector3(20, 10, 1);
+			TimeMovement circle = Linear(0f, Vector3.zero);
+			circle.function = MovementFunction.circular;
+			circle.circularMovement = new CircularMovement { speed = 10, centrePoint = new Vector3(0, -2, 0) };
+			wheel.gameObject.AddComponent<TimeMove>().movements = new[] { circle };
+			cart = new GameObject("Cart").transform;
+			cart.position = new Vector3(20, 10, 1);
+			cart.parent = wheel;
+		});
+		Assert.True(Engine.StepUntil(() => grower.localScale.x == 1f, 60 * 2), "no intro");
+		Engine.StepSeconds(1f);
+		Assert.Equal(2f, grower.localScale.x, 1);					// halfway to 3
+		Assert.Equal(-Mathf.Sqrt(0.5f), turret.up.x, 2);				// at the limit, towards the runner
+		Assert.Equal(Mathf.Sqrt(0.5f), turret.up.y, 2);
+		Assert.Equal(1f, cart.position.z);
+		Assert.Equal(2f, Vector3.Distance(cart.position, new Vector3(20, 8, 1)), 2);	// on its circle
+		Assert.Empty(Engine.Errors);
+	}
+
 	/// <summary>The colour of the newest background (the nearest BackPlane), -1 before any.</summary>
 	static int Background()
 	{
@@ -170,8 +234,8 @@ public class LevelElementsTests
 		return sprite;
 	}
 
-	/// <summary>A laser of a colour at x, 9 units up, firing down, that stuns (for 1 s) or kills.</summary>
-	static void Laser(float x, int colour, bool kills)
+	/// <summary>A laser of a colour at x, 9 units up, firing down, that stuns (for 1 s) or kills; its line.</summary>
+	static LineRenderer Laser(float x, int colour, bool kills)
 	{
 		GameObject laser = new GameObject("Laser");
 		laser.transform.position = new Vector3(x, 9, 0);
@@ -184,6 +248,7 @@ public class LevelElementsTests
 		GameObject sparks = new GameObject("Sparks");
 		sparks.AddComponent<ParticleSystem>();
 		beam.sparks = Engine.Prefab(sparks);
+		return laser.GetComponent<LineRenderer>();
 	}
 
 	static TimeMovement Linear(float time, Vector3 direction)

@@ -7,8 +7,8 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 // a remote console is played by the Photon stand-in's test calls (its player, its RPCs and its slot's stream).
 public class OnlineTests
 {
-	/// <summary>The main menu's Online button (parental check) opens the online menu: host a private game (selected)
-	/// and, right of it, join a public one, both of a mode (run) for some local players (one).</summary>
+	/// <summary>The main menu's Online button (parental check) opens the online menu: host a private game (selected),
+	/// left of it join a private one by its password and right of it join a public one, all of a mode (run) for some local players (one).</summary>
 	static void ToOnlineMenu(int mode = 1, int players = 1)
 	{
 		World.ToMainMenu(buildMenu: delegate {
@@ -26,6 +26,11 @@ public class OnlineTests
 			join.setPublic = join.setJoin = true;
 			host.right = join.gameObject;
 			join.left = host.gameObject;
+			MenuObjectNetwork password = Network("JoinPrivateGame", mode, players);
+			password.setPrivate = password.setJoin = password.setPassword = true;
+			password.connect = false;	// the keyboard's password connects
+			host.left = password.gameObject;
+			password.right = host.gameObject;
 		});
 		Engine.RegisterScene(Boot.CharacterSelectScene, "MenuCharacterSelect", OnlineCharacterSelect);
 		Engine.RegisterScene(Boot.GameSettings, "MenuGameSettings", delegate {
@@ -78,9 +83,13 @@ public class OnlineTests
 		Engine.StepSeconds(0.3f);
 	}
 
-	static void Right()
+	static void Right() { Stick(1); }
+
+	static void Left() { Stick(-1); }
+
+	static void Stick(float x)
 	{
-		WiiUInput.SetGamePadStick(new Vector2(1, 0));
+		WiiUInput.SetGamePadStick(new Vector2(x, 0));
 		Engine.Step(3);
 		WiiUInput.SetGamePadStick(Vector2.zero);
 		Engine.StepSeconds(0.3f);
@@ -242,6 +251,29 @@ public class OnlineTests
 		Tap("A");
 		World.FinishTransition();
 		Assert.Equal(Boot.OnlineMenu, Application.loadedLevel);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void JoiningAPrivateRoomWhoseSeatsAreTakenShowsTheErrorBackInTheOnlineMenu()
+	{
+		ToOnlineMenu();
+		// Three remote consoles hold all nine seats of room "1234"; its connections alone would leave room for more.
+		Room full = PhotonNetwork.AddLobbyRoom("1234", new Hashtable { { "mode", "private" }, { "maxp", 0 }, { "players", 9 } }, remotePlayers: 3);
+		Left();
+		Tap("A");
+		TouchScreenKeyboard.current.text = "1234";
+		TouchScreenKeyboard.current.done = true;
+		Engine.Step();
+
+		// The search tries for 5 s, then gives up without joining.
+		World.FinishTransition();
+		Assert.Equal(Boot.CharacterSelectScene, Application.loadedLevel);
+		Assert.True(Engine.StepUntil(() => Application.loadedLevel == Boot.OnlineMenu, 60 * 20), "not back in the online menu");
+		Assert.Equal("room full or unavailable", GameObject.Find("ErrorMessage").GetComponent<TextMesh>().text);
+		Assert.False(NetworkManager.instance);
+		Assert.Equal(3, full.playerCount);
+		Assert.True(PhotonNetwork.offlineMode);
 		Assert.Empty(Engine.Errors);
 	}
 }

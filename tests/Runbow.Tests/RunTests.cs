@@ -71,4 +71,27 @@ public class RunTests
 		Assert.Equal(-5, LevelTransition.instance.playerNumber);
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Fact]
+	public void AutoZoomOutAtItsSpeedWhileARunnerIsFarAndBackInWhenHeReturns()
+	{
+		Levels.StartRun(2, () => {
+			Levels.BuildRunLevel(1000f);					// a floor to x = 1020
+			LevelManager level = GameObject.Find("_LevelManager").GetComponent<LevelManager>();
+			level.lockCamera = true;						// the camera held at x = 0
+			level.autoZoom = true;
+			level.autoZoomMinMax = new Vector2(13, 20);		// the normal view (13) the closest
+		});
+		Camera camera = Camera.main;
+		Levels.WaitForGo();
+		WiiUInput.SetGamePadStick(new Vector2(1, 0));		// Hue runs off to the right, Val stays
+		Assert.True(Engine.StepUntil(() => camera.orthographicSize > 13f, 60 * 5), "no zoom out");
+		Assert.True(Levels.Runner(0).transform.position.x > 28f);
+		Engine.StepSeconds(0.5f);
+		Assert.InRange(camera.orthographicSize, 15f, 16f);	// autoZoomSpeed (5) a second
+		WiiUInput.SetGamePadStick(new Vector2(-1, 0));		// and back to Val
+		Assert.True(Engine.StepUntil(() => camera.orthographicSize == 13f, 60 * 5), "no zoom in");
+		Assert.True(Levels.Runner(0).transform.position.x < 28f);
+		Assert.Empty(Engine.Errors);
+	}
 }
