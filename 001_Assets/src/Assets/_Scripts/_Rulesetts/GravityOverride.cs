@@ -4,7 +4,7 @@ public class GravityOverride : MonoBehaviour {
 	public Vector3 baseGravity;
 	public float gravityMultiplier = 1;
 	// Use this for initialization
-	void Start () {
+	void Awake () {
 		baseGravity = Physics.gravity;
 	}
 	
