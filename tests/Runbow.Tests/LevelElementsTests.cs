@@ -159,6 +159,7 @@ public class LevelElementsTests
 	public void ATurretTurnsNoFurtherThanItsLimitAndGrowingOrCirclingElementsKeepTheirPaceAndDepth()
 	{
 		Transform turret = null, grower = null, cart = null;
+		Suicide doomed = null, spared = null;
 		Levels.StartRun(1, () => {
 			Levels.BuildRunLevel(60f);
 			turret = new GameObject("Turret").transform;			// right of and above the runner, up to 45° off upright
@@ -181,6 +182,12 @@ public class LevelElementsTests
 			cart = new GameObject("Cart").transform;
 			cart.position = new Vector3(20, 10, 1);
 			cart.parent = wheel;
+			doomed = new GameObject("Doomed").AddComponent<Suicide>();	// gone after 1 s, surely or never
+			doomed.seconds = 1;
+			doomed.chanceOfDying = 1;
+			spared = new GameObject("Spared").AddComponent<Suicide>();
+			spared.seconds = 1;
+			spared.chanceOfDying = 0;
 		});
 		Assert.True(Engine.StepUntil(() => grower.localScale.x == 1f, 60 * 2), "no intro");
 		Engine.StepSeconds(1f);
@@ -189,6 +196,8 @@ public class LevelElementsTests
 		Assert.Equal(Mathf.Sqrt(0.5f), turret.up.y, 2);
 		Assert.Equal(1f, cart.position.z);
 		Assert.Equal(2f, Vector3.Distance(cart.position, new Vector3(20, 8, 1)), 2);	// on its circle
+		Assert.True(doomed == null);
+		Assert.True(spared != null);
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -25,6 +25,7 @@ public class PowerupsTests
 		Assert.Equal(20f, hue.maxWalk);
 		Engine.StepSeconds(2f);
 		Assert.Equal(10f, hue.maxWalk);
+		Assert.True(icon == null);		// its Suicide took it
 		Assert.True(Engine.StepUntil(() => box.collider.enabled, 60 * 2), "no respawn");
 		Assert.Empty(Engine.Errors);
 	}

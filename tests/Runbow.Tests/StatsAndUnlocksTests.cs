@@ -65,6 +65,11 @@ public class StatsAndUnlocksTests
 		Assert.False(GameManager.instance.GetComponent<CostumesManager>().GetCostume("TIKI").locked);
 		Engine.StepSeconds(5);
 		Assert.Null(GameObject.Find("AchievementDisplay(Clone)"));
+
+		StatTracker.ResetStats();	// with the saved stats still there
+		Assert.Equal(0, StatTracker.GetStat("numCompleteAll"));
+		Assert.False(AchievementTracker.GetAchievement("trekker"));
+		Assert.False(UnlockTracker.GetUnlocked("CHAR_TIKI"));
 		Assert.Empty(Engine.Errors);
 	}
 

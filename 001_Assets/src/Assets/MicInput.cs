@@ -26,7 +26,7 @@ public class MicInput : MonoBehaviour {
 			foreach (float sample in samples)
 				rms += sample * sample;
 			rms = Mathf.Sqrt(rms/samples.Length);
-			dbScale = 0.5f * (2 + Mathf.Log10(rms));
+			dbScale = 0.5f * (2 + Mathf.Log10(Mathf.Max(rms, float.Epsilon)));
 		}
 	}
 	

@@ -236,6 +236,7 @@ using UnityEngine;
         stats = new Stat[0];
 		AchievementTracker.ResetAchievements();
 		UnlockTracker.ResetUnlocks();
+        SaveStats();
         initialized = false;
         Init();
     }

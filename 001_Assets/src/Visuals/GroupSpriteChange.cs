@@ -15,6 +15,8 @@ public class GroupSpriteChange : MonoBehaviour
 		{
 				int randomPick = Random.Range (0, spriteGroups [0].sprites.Length);
 				for (int i = 0; i < Mathf.Min (spriteGroups.Length, gameObjects.Length); i++) {
+						if (spriteGroups [i] == null || randomPick >= spriteGroups [i].sprites.Length)
+								continue;
 						if (spriteGroups [i].sprites [randomPick] == null)
 								Debug.Log ("C");
 						if (gameObjects [i] != null && spriteGroups [i] != null && spriteGroups [i].sprites [randomPick] != null)

@@ -118,7 +118,7 @@ public class PlayerInput : MonoBehaviour {
 					}
 					if (InputParser.GetTauntDown(playerNum)) {
 						if (currAxis.y < -0.1f) {
-							moveCont.Taunt(1);
+							moveCont.Taunt(0);
 						}else {
 							moveCont.Taunt(1);
 						}

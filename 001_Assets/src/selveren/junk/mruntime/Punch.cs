@@ -311,6 +311,9 @@ public class Punch : MonoBehaviour {
 	
 	void ShowParticles(Collider other, Color color) {
 		GameObject tempParticle = (GameObject)Instantiate(particle, ((other.transform.position+transform.position)/2)-Vector3.forward*5.5f+Vector3.right*Random.Range(-0.5f,0.5f)+Vector3.up*Random.Range(-0.5f,0.5f), Quaternion.identity);
+		foreach (ParticleSystem system in tempParticle.GetComponentsInChildren<ParticleSystem>()) {
+			system.startColor = color;
+		}
 	}
 	
 	void UpdatePunchStats(string hitTag = "", MovementController other = null, bool super = false) {

@@ -3,7 +3,7 @@ using UnityEngine;
 public class Suicide : MonoBehaviour {
 
     public float seconds = 0;
-	public float chanceOfDying = 0;
+	public float chanceOfDying = 1;
     public GameObject spawnObjectOnDeath;
 
     private bool saved;
@@ -12,7 +12,7 @@ public class Suicide : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		if (Random.value < chanceOfDying)
+		if (Random.value > chanceOfDying)
         {
             saved = true;
         }
