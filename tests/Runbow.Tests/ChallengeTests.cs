@@ -12,6 +12,16 @@ public static class ChallengeScenes
 	/// <summary>Challenge.targetScene of map square (x, y).</summary>
 	public static string Target(int x, int y) { return "Challenge" + (x + 12 * y); }
 
+	/// <summary>Registers the map and, as map square (x, y)'s challenge, a run level whose runners run on their own.</summary>
+	public static void RegisterMapAndRunLevel(int x, int y)
+	{
+		Engine.RegisterScene(Boot.ChallengeMenu, "MenuChallenge", BuildMap);
+		Engine.RegisterScene(Level, Target(x, y), () => {
+			Levels.BuildRunLevel(30f);
+			new GameObject("InfiniteRunner").AddComponent<InfiniteRunner>().runDir = 1;
+		});
+	}
+
 	/// <summary>The map: (0, 0) and (0, 1) unlocked, clear times 0:30 / 0:10 / 0:01 everywhere.</summary>
 	public static void BuildMap()
 	{
@@ -92,11 +102,7 @@ public class ChallengeTests
 	public void PickAChallengeOnTheMapFinishItGetRecordMedalsAndNeighboursSaved()
 	{
 		Levels.ToMainMenu(1);
-		Engine.RegisterScene(Boot.ChallengeMenu, "MenuChallenge", ChallengeScenes.BuildMap);
-		Engine.RegisterScene(ChallengeScenes.Level, ChallengeScenes.Target(0, 1), () => {
-			Levels.BuildRunLevel(30f);
-			new GameObject("InfiniteRunner").AddComponent<InfiniteRunner>().runDir = 1;		// runners run on their own
-		});
+		ChallengeScenes.RegisterMapAndRunLevel(0, 1);
 		GameManager.instance.CreateTransition(-7, Boot.ChallengeMenu);
 		World.FinishTransition();
 		Engine.StepSeconds(5f);											// the first-visit intro
@@ -130,11 +136,7 @@ public class ChallengeTests
 	public void FinishingTheForestUnlocksItsPosterThenSaturaWithTheCornersDone()
 	{
 		Levels.ToMainMenu(1);
-		Engine.RegisterScene(Boot.ChallengeMenu, "MenuChallenge", ChallengeScenes.BuildMap);
-		Engine.RegisterScene(ChallengeScenes.Level, ChallengeScenes.Target(0, 0), () => {
-			Levels.BuildRunLevel(30f);
-			new GameObject("InfiniteRunner").AddComponent<InfiniteRunner>().runDir = 1;
-		});
+		ChallengeScenes.RegisterMapAndRunLevel(0, 0);
 		bool[] unlocked = new bool[145], complete = new bool[145];			// 12x12, then Satura
 		float[] record = new float[145];
 		for (int i = 0; i < 145; i++)
