@@ -182,17 +182,17 @@ public class LevelTransition : MonoBehaviour {
 		if (textIsSet && !spriteInitialized)
 		{
 			hueObject.renderer.enabled = false;
-            ((SkeletonAnimation)hueObject.GetComponent<SkeletonAnimation>()).enabled = false;
+            hueObject.GetComponent<SkeletonAnimation>().enabled = false;
 			
 			valObject.renderer.enabled = false;
-            ((SkeletonAnimation)valObject.GetComponent<SkeletonAnimation>()).enabled = false;
+            valObject.GetComponent<SkeletonAnimation>().enabled = false;
 			
 			if (playerNumber >-1 && playerNumber < 9)
 			{
 				GameObject charObj = GameManager.instance.GetComponent<CostumesManager>().GetCostume(playerNumber).femaleSkeleton ? valObject : hueObject;
 				charObj.GetComponent<AnimationSetter>().InitializeFromOutside(playerNumber, charObj.GetComponent<SkeletonAnimation>());
 				charObj.renderer.enabled = true;
-                ((SkeletonAnimation)charObj.GetComponent<SkeletonAnimation>()).enabled = true;
+                charObj.GetComponent<SkeletonAnimation>().enabled = true;
 			}
 			spriteInitialized = true;
 		}

@@ -105,7 +105,7 @@ public class PrefabSpawner : MonoBehaviour {
 						}
 					}
 					else if (!repeatColors) {
-						Platform[] platforms = (Platform[]) newObject.GetComponentsInChildren<Platform>();
+						Platform[] platforms = newObject.GetComponentsInChildren<Platform>();
 						if (platforms.Length > 0) {
 							CheckPlatformColor(platforms);
 						}
