@@ -519,7 +519,7 @@ public class GameManager : Photon.MonoBehaviour
                 }
             }
 
-            if (Application.loadedLevelName == "MenuPress" || Application.loadedLevel == onlineMenuNumber || Application.loadedLevel == gameSettingsNumber || Application.loadedLevel == 3)
+            if (Application.loadedLevelName == "MenuPress" || Application.loadedLevel == onlineMenuNumber || Application.loadedLevel == gameSettingsNumber || Application.loadedLevel == (int)scenes.MenuPlayerRecord)
             {
                 onlineGameNum = 0;
                 goingBackInMenu = false;
@@ -528,7 +528,7 @@ public class GameManager : Photon.MonoBehaviour
                 powerupPackage = PowerupPackageTypes.allPowerups;
                 levelDifficulty = LevelDifficulty.fullRandom;
                 MenuObjectSettings.RestartSettings();
-                if (Application.loadedLevel != gameSettingsNumber && Application.loadedLevel != 3)
+                if (Application.loadedLevel != gameSettingsNumber && Application.loadedLevel != (int)scenes.MenuPlayerRecord)
                 {
                     gameMode = 0;
                 }
@@ -620,7 +620,7 @@ public class GameManager : Photon.MonoBehaviour
     public void BackToMenu()
     {
         levelCount = 0;
-        playList = new int[]{2};
+        playList = new int[]{(int)scenes.MenuPrimary};
         GoingBackInMenus();
     }
 
@@ -702,7 +702,7 @@ public class GameManager : Photon.MonoBehaviour
             }
             if (!repeatCharacters) //Gather Characters autoloader prevented if this is false
             {
-                playList[0] = 3;
+                playList[0] = (int)scenes.MenuPlayerRecord;
             }
             scenesBeforeRun = 1 + addLength;
             int allowRepeatedLevelsN = CalculateRepeatAllowance(); //We calculate how many levels we'll allow before we allow repeating them
@@ -940,15 +940,15 @@ public class GameManager : Photon.MonoBehaviour
         if(gameMode == 4 && levelCount == lastLevel + scenesBeforeRun && levelCount > 1) //Favouring the CMaster in the finale "boss battle"
         {
             int otherScores = 0;
-            int myList = InputParser.GetGamePad() == -1 ? 0 : InputParser.GetGamePad();
+            int currentGamepad = InputParser.GetGamePad() == -1 ? 0 : InputParser.GetGamePad();
             for (int i = 0; i < 9; i++)
             {
-                if(i != myList)
+                if(i != currentGamepad)
                 {
                     otherScores += getScore(i);
                 }
             }
-            if (otherScores == getScore(myList))
+            if (otherScores == getScore(currentGamepad))
             {
                 int tempRangeStart = randomRunEasyLow;
                 int tempRangeHigh = randomRunHardHigh;
