@@ -1267,19 +1267,19 @@ public class MovementController : Photon.MonoBehaviour {
 			} else if (godMode) {                               //Or just return them to the level
                 camTrans = Camera.main.transform;
                 if (caught && camTrans != null) {               //If they were caught by the camera edge
-                    Vector3 halloThere = camTrans.position + new Vector3(-11, 8, 10);
-                    bool shwing = false;                        //Whether a backplane spot has been found
-                    while (!shwing && halloThere.y < camTrans.position.y + 10) {        //Step along until a backplane spot is found
-                        RaycastHit notBackplane = new RaycastHit();
-                        if(Physics.Raycast(halloThere + new Vector3(0, 0, -10), Vector3.forward, out notBackplane)) {
-                            if(notBackplane.collider.gameObject.tag == "Backplane") {
-                                shwing = true;
+                    Vector3 respawnPos = camTrans.position + new Vector3(-11, 8, 10);
+                    bool foundBackplane = false;                        //Whether a backplane spot has been found
+                    while (!foundBackplane && respawnPos.y < camTrans.position.y + 10) {        //Step along until a backplane spot is found
+                        RaycastHit backplaneHit = new RaycastHit();
+                        if(Physics.Raycast(respawnPos + new Vector3(0, 0, -10), Vector3.forward, out backplaneHit)) {
+                            if(backplaneHit.collider.gameObject.tag == "Backplane") {
+                                foundBackplane = true;
                             } else {
-                                halloThere += new Vector3(0.5f, 0, 0);
+                                respawnPos += new Vector3(0.5f, 0, 0);
                             }
                         }
                     }
-                    transform.position = halloThere;
+                    transform.position = respawnPos;
                 }
                 if(fell) {
                     transform.position = lastGroundedPosition;
