@@ -947,8 +947,7 @@ public class NetworkManager : MonoBehaviour
         CharacterSelect[] selects = FindObjectsOfType<CharacterSelect>();
         for (int i = 0; i < selects.Length; i++)
         {
-            CharacterSelect s = selects[i];
-            s.CheckOwnership();
+            selects[i].CheckOwnership();
         }
     }
 
@@ -984,8 +983,7 @@ public class NetworkManager : MonoBehaviour
         CharacterSelect[] selects = FindObjectsOfType<CharacterSelect>();
         for (int i = 0; i < selects.Length; i++)
         {
-            CharacterSelect s = selects[i];
-            s.AskAgain();
+            selects[i].AskAgain();
         }
     }
 

@@ -142,8 +142,7 @@ public static class SoundManager
 
     public static AudioClip GetClip(string newClip)
     {
-        AudioClip tempClip = Resources.Load<AudioClip>("Sound/" + newClip);
-        return tempClip;
+        return Resources.Load<AudioClip>("Sound/" + newClip);
     }
 
     public static bool PlayCombat(int priority = 0)

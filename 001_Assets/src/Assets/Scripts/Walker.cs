@@ -145,15 +145,12 @@ public class Walker : MonoBehaviour
 	
 	Vector3 Move ()
 	{
-		Vector3 scaler = transform.right*transform.localScale.x*speed*Time.deltaTime;
-		return scaler;
+		return transform.right*transform.localScale.x*speed*Time.deltaTime;
 	}
 	
 	bool CheckGrounded()
 	{
-		bool grounded = CheckLedge(0, 0.1f)||CheckLedge(-1, 0.1f)||CheckLedge(1, 0.1f);
-		
-		return grounded;
+		return CheckLedge(0, 0.1f)||CheckLedge(-1, 0.1f)||CheckLedge(1, 0.1f);
 	}
 	
 	bool CheckWall(Vector3 dir)

@@ -614,7 +614,7 @@ public class CharacterSelect : MonoBehaviour
     [RPC]
     public void UpdateState(int newState)
     {
-        if (ownershipChecked && !owned && newState != 0) // this may be a hack but I'm using localstate = inactive as a default value
+        if (ownershipChecked && !owned && newState != (int)CharacterSelectStates.inactive) // this may be a hack but I'm using localstate = inactive as a default value
             state = (CharacterSelectStates)newState;
     }
 
@@ -716,7 +716,7 @@ public class CharacterSelect : MonoBehaviour
         else
         {
             CharacterSelectStates receivedState = (CharacterSelectStates)(int)stream.ReceiveNext();
-            if (ownershipChecked && !owned && (int)receivedState != 0)
+            if (ownershipChecked && !owned && receivedState != CharacterSelectStates.inactive)
             {
                 state = receivedState;
             }
