@@ -76,10 +76,10 @@ public class Bomb : MonoBehaviour {
 		foreach(RaycastHit r in playerHits){
 			MovementController p;
 			if(p = r.collider.gameObject.GetComponent<MovementController>()){
-				float newY = (Vector3.Angle(Vector3.up, p.transform.position - transform.position) * 
+				float angleOfEffect = (Vector3.Angle(Vector3.up, p.transform.position - transform.position) * 
 				              Mathf.Sign(Vector3.Dot(Vector3.back, Vector3.Cross(Vector3.up, p.transform.position - transform.position))))
 					* Mathf.PI / 180f;
-				p.Kill(p.transform.position, newY, false, false, false, false, false);
+				p.Kill(p.transform.position, angleOfEffect, false, false, false, false, false);
 			}
 		}
 	}

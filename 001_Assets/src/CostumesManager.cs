@@ -762,8 +762,8 @@ public partial class CostumesManager : MonoBehaviour {
 			player2Num = playerNum;
 		}
 
-		Costume telephonePole = (iAmReady) ? playerCostumes[player2Num] : costumes[0];
-		usedColor = telephonePole.palette[playerColors[player2Num]];
+		Costume wornCostume = (iAmReady) ? playerCostumes[player2Num] : costumes[0];
+		usedColor = wornCostume.palette[playerColors[player2Num]];
 
 		int gamePad = (InputParser.GetGamePad() == -1) ? 0 : InputParser.GetGamePad();
 
@@ -780,8 +780,8 @@ public partial class CostumesManager : MonoBehaviour {
 				MovementController playerController = player.GetComponent<MovementController>();
 				if (playerController && playerController.playerNum == playerNum){
 					playerController.setColor(usedColor);
-					animation.gameObject.GetComponent<AnimationSetter>().DressUpAll(telephonePole, false, superPunch);
-					if (telephonePole.code != "CLON"){
+					animation.gameObject.GetComponent<AnimationSetter>().DressUpAll(wornCostume, false, superPunch);
+					if (wornCostume.code != "CLON"){
 						animation.skeleton.R = usedColor.r;
 						animation.skeleton.G = usedColor.g;
 						animation.skeleton.B = usedColor.b;
@@ -795,8 +795,8 @@ public partial class CostumesManager : MonoBehaviour {
 				}
 			}
 		}else{
-			otherAnimation.gameObject.GetComponent<AnimationSetter>().DressUpAll(telephonePole, false, superPunch);
-			if (telephonePole.code != "CLON"){
+			otherAnimation.gameObject.GetComponent<AnimationSetter>().DressUpAll(wornCostume, false, superPunch);
+			if (wornCostume.code != "CLON"){
 				otherAnimation.skeleton.R = usedColor.r;
 				otherAnimation.skeleton.G = usedColor.g;
 				otherAnimation.skeleton.B = usedColor.b;
