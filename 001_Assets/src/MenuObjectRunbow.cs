@@ -34,7 +34,7 @@ public class MenuObjectRunbow : MenuObject
 
         if (continueSelect)
         {
-            if (NetworkManager.instance && Application.loadedLevel != GameManager.instance.victoryScreenNumber && Application.loadedLevel != 3)
+            if (NetworkManager.instance && Application.loadedLevel != GameManager.instance.victoryScreenNumber && Application.loadedLevel != (int)scenes.MenuPlayerRecord)
             {//this if no one else is in the game, throw everyone back to the host lobby
                 if (PhotonNetwork.room.playerCount < 2)
                 {

@@ -380,7 +380,7 @@ public class Punch : MonoBehaviour {
 			}else {
 				currVisual = (GameObject)Instantiate(groundPoundVOverride, Vector3.zero, Quaternion.identity);
 				currVisual.transform.rotation = Quaternion.LookRotation(Vector3.forward, playerController.GetUpDir());
-				currVisual.transform.localPosition = playerController.RelToWorld(groundPoundVOriginOverride)+(Vector3)transform.position;
+				currVisual.transform.localPosition = playerController.RelToWorld(groundPoundVOriginOverride)+transform.position;
 				currVisual.transform.localScale = new Vector3(groundPoundVScaleOverride.x, groundPoundVScaleOverride.y, 1);
 			}
 			SoundManager.PlayCombat(priority);

@@ -75,7 +75,7 @@ public class MenuVisibility : MonoBehaviour
 		if(movieName != string.Empty)
 		{
 			movTexture = Resources.Load<MovieTexture>("Movies/" + movieName);
-			renderer.material.mainTexture = movTexture as MovieTexture;
+			renderer.material.mainTexture = movTexture;
 			if( !audio ) gameObject.AddComponent("AudioSource");
 			audio.clip = movTexture.audioClip;
 		}
@@ -207,7 +207,7 @@ public class MenuVisibility : MonoBehaviour
 
 			if(particlesObject && !particles)
 			{
-				particles = (GameObject)Instantiate((Object)particlesObject, this.transform.position + new Vector3(0f, 0f, -2f), this.transform.rotation);
+				particles = (GameObject)Instantiate(particlesObject, this.transform.position + new Vector3(0f, 0f, -2f), this.transform.rotation);
 			}
 
 			if(changesColour)
