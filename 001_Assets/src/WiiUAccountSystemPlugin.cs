@@ -235,7 +235,7 @@ public class WiiUAccountSystemPlugin : MonoBehaviour
 		int aSize = Marshal.SizeOf(typeof(Byte)) * ACT_UUID_SIZE;
 		IntPtr uuId = Marshal.AllocHGlobal(aSize);
 		//We need to preallocate a buffer for a char* to be passed to the DLL.
-		Marshal.Copy(ACTUuId, 0, uuId, (int)ACT_UUID_SIZE);
+		Marshal.Copy(ACTUuId, 0, uuId, ACT_UUID_SIZE);
 		
 		int result = AccountSystem_GetAccountSlotNumber(uuId);
 		Marshal.FreeHGlobal(uuId);
@@ -379,11 +379,11 @@ public class WiiUAccountSystemPlugin : MonoBehaviour
 		int aSize = Marshal.SizeOf(typeof(Byte)) * ACT_UUID_SIZE;
 		IntPtr uuId = Marshal.AllocHGlobal(aSize);
 		//We need to preallocate a buffer for a char* to be passed to the DLL.
-		Marshal.Copy(ACTUuId, 0, uuId, (int)ACT_UUID_SIZE);
+		Marshal.Copy(ACTUuId, 0, uuId, ACT_UUID_SIZE);
 		
 		AccountSystem_GetAccountUuId(ref result, uuId, slotNumber);
 		WiiUnnPlugins.DebugPrintResult(result, MODULE_NAME, "GetUuid", "AccountSystem_GetAccountUuId", true);
-		Marshal.Copy(uuId, ACTUuId, 0, (int)ACT_UUID_SIZE);
+		Marshal.Copy(uuId, ACTUuId, 0, ACT_UUID_SIZE);
 		//free buffer after using it
 		Marshal.FreeHGlobal(uuId);
 		
@@ -579,12 +579,12 @@ public class WiiUAccountSystemPlugin : MonoBehaviour
 		int aSize = Marshal.SizeOf(typeof(Byte)) * ACT_UUID_SIZE;
 		IntPtr uuId = Marshal.AllocHGlobal(aSize);
 		//We need to preallocate a buffer for a char* to be passed to the DLL.
-		Marshal.Copy(ACTUuId, 0, uuId, (int)ACT_UUID_SIZE);
+		Marshal.Copy(ACTUuId, 0, uuId, ACT_UUID_SIZE);
 		
 		AccountSystem_GenerateUuid(ref result, uuId);
 		WiiUnnPlugins.DebugPrintResult(result, MODULE_NAME, "GenerateUuid", "AccountSystem_GenerateUuid", true);
 		
-		Marshal.Copy(uuId, ACTUuId, 0, (int)ACT_UUID_SIZE);
+		Marshal.Copy(uuId, ACTUuId, 0, ACT_UUID_SIZE);
 		//free buffer
 		Marshal.FreeHGlobal(uuId);
 		
