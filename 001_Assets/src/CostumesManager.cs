@@ -158,7 +158,7 @@ public partial class CostumesManager : MonoBehaviour {
 			}
 
 			foreach(GameObject player in GameObject.FindGameObjectsWithTag("Player")){
-				if (level == 3){
+				if (level == (int)scenes.MenuPlayerRecord){
 					CharacterSelect select = player.GetComponent<CharacterSelect>();
 					if (select != null){
 						if (players != null & players.Length >= select.playerNum){
@@ -176,7 +176,7 @@ public partial class CostumesManager : MonoBehaviour {
 				}
 			}
 
-			if (level == 3){
+			if (level == (int)scenes.MenuPlayerRecord){
 				StartCoroutine("WaitForInitialize");
 				selectionScreen = true;
 			}else{
@@ -1329,7 +1329,7 @@ public partial class CostumesManager : MonoBehaviour {
 				if (tempCounter > 10){ // Paranoid prevention of locking up
 					sendingEverything = false;
 				}
-				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 					yield break;
 				}
 			}
@@ -1337,7 +1337,7 @@ public partial class CostumesManager : MonoBehaviour {
 			sendingEverything = true;
 			
 			yield return new WaitForSeconds(0.1f);
-			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 				yield break;
 			}
 
@@ -1350,21 +1350,21 @@ public partial class CostumesManager : MonoBehaviour {
 
 			GameManager.instance.SendGameMode();
 
-			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 				yield break;
 			}
 
 			// First send all lists, then loop through sending all RPCs in turn
 			for (int i = 0; i < 9; i++){
 
-				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 					yield break;
 				}
 
 				if (players[i] != null && players[i].GetComponent<CharacterSelect>() != null && players[i].GetComponent<CharacterSelect>().state != CharacterSelectStates.characterSelect){ // i.e. colour and costume selected in a not-cancelled manner
 					
 					yield return new WaitForSeconds(0.05f);
-					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 						yield break;
 					}
 					photonView.RPC ("SetPlayerColors", PhotonTargets.Others, i, playerColors[i]);
@@ -1377,12 +1377,12 @@ public partial class CostumesManager : MonoBehaviour {
 
 					yield return new WaitForSeconds(0.05f);
 					
-					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 						yield break;
 					}
 				}
 				for (int j = 0; j < costumes.Length; j++){
-					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+					if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 						yield break;
 					}
 					photonView.RPC("SetAssignedColours", PhotonTargets.Others, i, j, assignedColours[i][j]);
@@ -1393,14 +1393,14 @@ public partial class CostumesManager : MonoBehaviour {
 					NetworkManager.instance.photonView.RPC("AddPlayerToLists", PhotonTargets.OthersBuffered, i, NetworkManager.playersControl[i], NetworkManager.playerNames[i], 0);
 				}
 			}
-			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 				yield break;
 			}
 
 			CharacterSelect tempCharacterSelect = null;
 			// Then send all states so no clients start transitioning before they know everyone's up
 			for (int i = 0; i < 9; i++){
-				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 					yield break;
 				}
 
@@ -1410,7 +1410,7 @@ public partial class CostumesManager : MonoBehaviour {
 					tempCharacterSelect.photonView.RPC("AppearanceApproved", PhotonTargets.Others, tempCharacterSelect.currentColour, tempCharacterSelect.currentCostume);
 				}
 			}
-			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+			if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 				yield break;
 			}
 			// Send unlockTracker information
@@ -1418,7 +1418,7 @@ public partial class CostumesManager : MonoBehaviour {
 			int tempCode2 = 0;
 			int tempCode3 = 0;
 			for (int i = 0; i < 9; i++){
-				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != 3){
+				if (!PhotonNetwork.connected || NetworkManager.instance == null || Application.loadedLevel != (int)scenes.MenuPlayerRecord){
 					yield break;
 				}
 

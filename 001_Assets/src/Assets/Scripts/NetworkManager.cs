@@ -145,7 +145,7 @@ public class NetworkManager : MonoBehaviour
         }
 
         // just pressed B and on the loading screen
-        if (instance && Application.loadedLevel == 3 && InputParser.GetMenuBackDown(false))
+        if (instance && Application.loadedLevel == (int)scenes.MenuPlayerRecord && InputParser.GetMenuBackDown(false))
         {
             if (GameObject.Find("HoldB"))
                 holdB = GameObject.Find("HoldB").GetComponent<Animator>();
@@ -154,12 +154,12 @@ public class NetworkManager : MonoBehaviour
             pressingBackTime = 0f;
         }
         // still pressing B
-        if (instance && Application.loadedLevel == 3 && InputParser.GetMenuBack(false))
+        if (instance && Application.loadedLevel == (int)scenes.MenuPlayerRecord && InputParser.GetMenuBack(false))
         {
             pressingBackTime += Time.deltaTime;
         }
         // just let go of B
-        if (instance && Application.loadedLevel == 3 && InputParser.GetMenuBackUp(false))
+        if (instance && Application.loadedLevel == (int)scenes.MenuPlayerRecord && InputParser.GetMenuBackUp(false))
         {
             if (holdB)
                 holdB.SetBool("holdingB", false);
@@ -168,7 +168,7 @@ public class NetworkManager : MonoBehaviour
 
         if (getOut && LevelTransition.instance == null)
         {
-            if (Application.loadedLevel == GameManager.instance.onlineMenuNumber || Application.loadedLevel == 2)
+            if (Application.loadedLevel == GameManager.instance.onlineMenuNumber || Application.loadedLevel == (int)scenes.MenuPrimary)
                 getOut = false;
             else
             {
@@ -182,7 +182,7 @@ public class NetworkManager : MonoBehaviour
         {
             int playerPause = InputParser.GetPause(true);
             // request disconnect
-            if ((Application.loadedLevel == 3 && (pressingBackTime >= pressBackToDisconnectSeconds))
+            if ((Application.loadedLevel == (int)scenes.MenuPlayerRecord && (pressingBackTime >= pressBackToDisconnectSeconds))
               || (Application.loadedLevel == GameManager.instance.gameSettingsNumber && InputParser.GetMenuBackDown(false))
               || (Application.loadedLevel == GameManager.instance.victoryScreenNumber && InputParser.GetMenuBackDown(false))
               || (Application.loadedLevel >= GameManager.instance.randomRunEasyLow && Application.loadedLevel <= GameManager.instance.randomKothRangeHigh
@@ -281,7 +281,7 @@ public class NetworkManager : MonoBehaviour
             if (PhotonNetwork.isMasterClient && !host)
             {
                 host = true;
-                if (Application.loadedLevel == 3)
+                if (Application.loadedLevel == (int)scenes.MenuPlayerRecord)
                     photonView.RPC("HostChange", PhotonTargets.AllBuffered);
             }
             else if (!PhotonNetwork.isMasterClient && host)
@@ -340,7 +340,7 @@ public class NetworkManager : MonoBehaviour
 
     void OnLevelWasLoaded(int level)
     {
-        if (Application.loadedLevel != 3
+        if (Application.loadedLevel != (int)scenes.MenuPlayerRecord
             && Application.loadedLevelName != "Loading")
             tryingToConnect = false;
 
@@ -1056,7 +1056,7 @@ public class NetworkManager : MonoBehaviour
     void DisplayError()
     {
         string error = GameManager.instance.GetErrorMessage();
-        if (!instance && (Application.loadedLevel == GameManager.instance.onlineMenuNumber || Application.loadedLevel == 2))
+        if (!instance && (Application.loadedLevel == GameManager.instance.onlineMenuNumber || Application.loadedLevel == (int)scenes.MenuPrimary))
         {
             if (error != null && error.Length > 2)
             {

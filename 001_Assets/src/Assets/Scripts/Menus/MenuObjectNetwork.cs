@@ -54,7 +54,7 @@ public class MenuObjectNetwork : MenuObject
         gameManager.setMaxPlayers(9);
         gameManager.allowRepeatedLevels = false;
         gameManager.autoAddEnd = false;
-        gameManager.GeneratePlayList(new int[] { 3 }, false, false);
+        gameManager.GeneratePlayList(new int[] { (int)scenes.MenuPlayerRecord }, false, false);
         transitionStart = true;
         TransitionFunction(-1);
     }
