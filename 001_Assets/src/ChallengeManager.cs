@@ -79,7 +79,7 @@ public class ChallengeManager : MonoBehaviour
         }
     }
 
-    public void SaveManager()
+    public void DetachFromCamera()
     {
         transform.parent = null;
     }

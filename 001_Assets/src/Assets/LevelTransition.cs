@@ -326,7 +326,7 @@ public class LevelTransition : MonoBehaviour {
 					gameManager.PrintStats();
 					if(challengeManager != null)
 					{
-						challengeManager.SaveManager();
+						challengeManager.DetachFromCamera();
 					}
 					Application.LoadLevel("Loading");
 					substate = 5;
