@@ -42,7 +42,7 @@ public class StartingGrid : MonoBehaviour
     bool lockCamera = false;
 
     GameObject[] playerList;
-    int playerNum;
+    int numberOfPlayers;
     int prevNumber = 0;
     GUIStyle guiStyle;
     int bestScore = -1;
@@ -91,7 +91,7 @@ public class StartingGrid : MonoBehaviour
 
         if (NetworkManager.instance)
         {
-            playerNum = NetworkManager.numberOfPlayers;
+            numberOfPlayers = NetworkManager.numberOfPlayers;
         }
 
         // GUI Clock
@@ -125,10 +125,10 @@ public class StartingGrid : MonoBehaviour
                     }
                 }
                 //Initialize the score array
-                if (NetworkManager.instance && playerList.Length < playerNum)
+                if (NetworkManager.instance && playerList.Length < numberOfPlayers)
                 {
                     playerList = new GameObject[0];
-                    playerNum = NetworkManager.numberOfPlayers;
+                    numberOfPlayers = NetworkManager.numberOfPlayers;
                 }
                 if (!GameObject.FindObjectOfType<ChallengeManager>())
                 {
