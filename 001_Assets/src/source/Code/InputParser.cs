@@ -43,7 +43,7 @@ public static class InputParser
 			return check;
 		}
 		
-		public int GetType()
+		public int GetControllerType()
 		{
 			if(isGamePad) return 0;
 			if(isRemote) return 1;
@@ -63,7 +63,7 @@ public static class InputParser
 	public static int GetGamePad()
 	{
 		for(int i = 0; i < players.Length; i++)
-			if(players[i] != null && players[i].GetType() == 0)
+			if(players[i] != null && players[i].GetControllerType() == 0)
 				return i;
 		return -1;
 	}
@@ -71,7 +71,7 @@ public static class InputParser
 	public static int GetPlayerType(int player)
 	{
 		if(player >= 0 && player <= 9 && players[player] != null)
-			return players[player].GetType();
+			return players[player].GetControllerType();
 		return -1;
 	}
 	
@@ -268,7 +268,7 @@ public static class InputParser
 	{
 		for(int i = 0; i < players.Length; i++)
 		{
-			if(players[i] != null && players[i].GetType() == newType && players[i].channel == newChannel)
+			if(players[i] != null && players[i].GetControllerType() == newType && players[i].channel == newChannel)
 			{
 				return false;
 			}
