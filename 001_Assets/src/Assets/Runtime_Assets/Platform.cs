@@ -352,7 +352,7 @@ public class Platform : MonoBehaviour {
 	}
 
 	float QuickAngle(Vector3 a, Vector3 b) {
-        return Mathf.Acos(((a.x*b.x + a.y*b.y + a.z*b.z)/(Mathf.Sqrt(a.x*a.x + a.y*a.y + a.z*a.z) * Mathf.Sqrt(b.x*b.x + b.y*b.y + b.z*b.z))))*57.29578f;
+        return Mathf.Acos(((a.x*b.x + a.y*b.y + a.z*b.z)/(Mathf.Sqrt(a.x*a.x + a.y*a.y + a.z*a.z) * Mathf.Sqrt(b.x*b.x + b.y*b.y + b.z*b.z))))*Mathf.Rad2Deg;
     }
 
     float QuickDist(Vector3 a, Vector3 b) {
