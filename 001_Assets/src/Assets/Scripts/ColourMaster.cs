@@ -225,7 +225,6 @@ public class ColourMaster : MonoBehaviour
                 Collider[] checkSphere = Physics.OverlapSphere(position, bombRadius);
                 for (int i = 0; i < checkSphere.Length; i++)
                 {
-                    string tag = checkSphere[i].gameObject.tag;
                     if (checkSphere[i].gameObject.tag != "ForceZone" || checkSphere[i].gameObject.tag != "AlignmentZone")
                     {
                         bombable = true;
